@@ -1,0 +1,13 @@
+using System;
+
+/// <summary>
+/// Marks a class for file caching. Inherited, so subclasses carry it too.
+/// </summary>
+[AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = true)]
+public class CacheFileAttribute : Attribute
+{
+	public bool IsCaching = false;
+	public int Verion = 1;
+	public string Url;
+	public string Path;
+}

@@ -1,0 +1,39 @@
+using Net.Helpers;
+using UnityEngine;
+
+public class UIInputParentIdWindow : MonoBehaviour
+{
+    public UIInput InputCode;
+    void Start()
+    {
+        Init();
+    }
+
+    void Update()
+    {
+    
+    }
+
+    void Init()
+    {
+        // A bound ID above 0 is filled in ahead of time.
+        if (GameManager.BindId > 0)
+        {
+            InputCode.value = GameManager.BindId.ToString();
+        }
+    }
+
+    public void Submit()
+    {
+        // Empty input sends nothing; the window closes only after the server responds.
+        if (!string.IsNullOrEmpty(InputCode.value))
+        {
+            GameManager.Network.Request("connector.gameHandler.bindParentId")
+                .Add("id", InputCode.value)
+                .OnResponse((response, data) =>
+                {
+                    UIWindowController.SetWindowState("InputParentIdWindow", UIWindowState.Hide);
+                });
+        }
+    }
+}
