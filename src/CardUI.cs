@@ -233,76 +233,76 @@ public class CardUI : MonoBehaviour
     }
 
     /// <summary>
-    /// Maps a card to its sprite name. Small-type cards take indices 1 to 10 and Big-type take 11
-    /// to 20, with Zero, Two to Ten in that order. For example, Big Three gives index 13, so
+    /// Maps a card to its sprite name. Little-type cards take indices 1 to 10 and Big-type take 11
+    /// to 20, with One, Two to Ten in that order. For example, Big Three gives index 13, so
     /// "War_13", or "War_13-1" at Small size. The Martian flag drops the "A" from the name. Any
     /// other number or type gives null.
     /// </summary>
     private static string GetSpriteNameOfIndication(Card card, CardUISizeType size, bool isMartianCharacter)
     {
         // SmallCard
-        if (card.Number == CardNumber.Zero && card.Type == CardType.Small)
+        if (card.Number == CardNumber.One && card.Type == CardType.Little)
         { 
             if (size == CardUISizeType.Small) return isMartianCharacter ? "War_1-1" : "War_A1-1";
             return isMartianCharacter ? "War_1" : "War_A1";
         }
 
-        if (card.Number == CardNumber.Two && card.Type == CardType.Small)
+        if (card.Number == CardNumber.Two && card.Type == CardType.Little)
         {
             if (size == CardUISizeType.Small) return isMartianCharacter ? "War_2-1" : "War_A2-1";
             return isMartianCharacter ? "War_2" : "War_A2";
         }
 
-        if (card.Number == CardNumber.Three && card.Type == CardType.Small)
+        if (card.Number == CardNumber.Three && card.Type == CardType.Little)
         {
             if (size == CardUISizeType.Small) return isMartianCharacter ? "War_3-1" : "War_A3-1";
             return isMartianCharacter ? "War_3" : "War_A3";
         }
 
-        if (card.Number == CardNumber.Four && card.Type == CardType.Small)
+        if (card.Number == CardNumber.Four && card.Type == CardType.Little)
         {
             if (size == CardUISizeType.Small) return isMartianCharacter ? "War_4-1" : "War_A4-1";
             return isMartianCharacter ? "War_4" : "War_A4";
         }
 
-        if (card.Number == CardNumber.Five && card.Type == CardType.Small)
+        if (card.Number == CardNumber.Five && card.Type == CardType.Little)
         {
             if (size == CardUISizeType.Small) return isMartianCharacter ? "War_5-1" : "War_A5-1";
             return isMartianCharacter ? "War_5" : "War_A5";
         }
 
-        if (card.Number == CardNumber.Six && card.Type == CardType.Small)
+        if (card.Number == CardNumber.Six && card.Type == CardType.Little)
         {
             if (size == CardUISizeType.Small) return isMartianCharacter ? "War_6-1" : "War_A6-1";
             return isMartianCharacter ? "War_6" : "War_A6";
         }
 
-        if (card.Number == CardNumber.Seven && card.Type == CardType.Small)
+        if (card.Number == CardNumber.Seven && card.Type == CardType.Little)
         {
             if (size == CardUISizeType.Small) return isMartianCharacter ? "War_7-1" : "War_A7-1";
             return isMartianCharacter ? "War_7" : "War_A7";
         }
 
-        if (card.Number == CardNumber.Eight && card.Type == CardType.Small)
+        if (card.Number == CardNumber.Eight && card.Type == CardType.Little)
         {
             if (size == CardUISizeType.Small) return isMartianCharacter ? "War_8-1" : "War_A8-1";
             return isMartianCharacter ? "War_8" : "War_A8";
         }
 
-        if (card.Number == CardNumber.Nine && card.Type == CardType.Small)
+        if (card.Number == CardNumber.Nine && card.Type == CardType.Little)
         {
             if (size == CardUISizeType.Small) return isMartianCharacter ? "War_9-1" : "War_A9-1";
             return isMartianCharacter ? "War_9" : "War_A9";
         }
 
-        if (card.Number == CardNumber.Ten && card.Type == CardType.Small)
+        if (card.Number == CardNumber.Ten && card.Type == CardType.Little)
         {
             if (size == CardUISizeType.Small) return isMartianCharacter ? "War_10-1" : "War_A10-1";
             return isMartianCharacter ? "War_10" : "War_A10";
         }
 
         // BigCard
-        if (card.Number == CardNumber.Zero && card.Type == CardType.Big)
+        if (card.Number == CardNumber.One && card.Type == CardType.Big)
         {
             if (size == CardUISizeType.Small) return isMartianCharacter ? "War_11-1" : "War_A11-1";
             return isMartianCharacter ? "War_11" : "War_A11";

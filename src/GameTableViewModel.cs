@@ -535,25 +535,25 @@ public class GameTableViewModel : UINetworkViewModelBase {
 
 	void PlaySoundOfCard(int uid, Card card) {
 		string sound = "Audio_eqs_readcard_";
-		if (card.Number == CardNumber.One && card.Type == CardType.Small) {
+		if (card.Number == CardNumber.One && card.Type == CardType.Little) {
 			sound += "1";
-		} else if (card.Number == CardNumber.Two && card.Type == CardType.Small) {
+		} else if (card.Number == CardNumber.Two && card.Type == CardType.Little) {
 			sound += "2";
-		} else if (card.Number == CardNumber.Three && card.Type == CardType.Small) {
+		} else if (card.Number == CardNumber.Three && card.Type == CardType.Little) {
 			sound += "3";
-		} else if (card.Number == CardNumber.Four && card.Type == CardType.Small) {
+		} else if (card.Number == CardNumber.Four && card.Type == CardType.Little) {
 			sound += "4";
-		} else if (card.Number == CardNumber.Five && card.Type == CardType.Small) {
+		} else if (card.Number == CardNumber.Five && card.Type == CardType.Little) {
 			sound += "5";
-		} else if (card.Number == CardNumber.Six && card.Type == CardType.Small) {
+		} else if (card.Number == CardNumber.Six && card.Type == CardType.Little) {
 			sound += "6";
-		} else if (card.Number == CardNumber.Seven && card.Type == CardType.Small) {
+		} else if (card.Number == CardNumber.Seven && card.Type == CardType.Little) {
 			sound += "7";
-		} else if (card.Number == CardNumber.Eight && card.Type == CardType.Small) {
+		} else if (card.Number == CardNumber.Eight && card.Type == CardType.Little) {
 			sound += "8";
-		} else if (card.Number == CardNumber.Nine && card.Type == CardType.Small) {
+		} else if (card.Number == CardNumber.Nine && card.Type == CardType.Little) {
 			sound += "9";
-		} else if (card.Number == CardNumber.Ten && card.Type == CardType.Small) {
+		} else if (card.Number == CardNumber.Ten && card.Type == CardType.Little) {
 			sound += "10";
 		} else if (card.Number == CardNumber.One && card.Type == CardType.Big) {
 			sound += "11";
