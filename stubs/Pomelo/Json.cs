@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 
 public class JsonObject : Dictionary<string, object>
@@ -43,6 +44,9 @@ public class JsonArray : List<object>
 
 static class Json
 {
+    // Writes non-ASCII text as it is (not as \uXXXX), so the server's log of the messages reads plainly.
+    static readonly JsonSerializerOptions s_options = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+
     public static object FromElement(JsonElement e)
     {
         switch (e.ValueKind)
@@ -83,7 +87,7 @@ static class Json
         }
         else if (value is string || value is char)
         {
-            sb.Append(JsonSerializer.Serialize(value.ToString()));
+            sb.Append(JsonSerializer.Serialize(value.ToString(), s_options));
         }
         else if (value is bool)
         {
