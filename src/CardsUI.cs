@@ -349,4 +349,12 @@ public class CardsUI : MonoBehaviour
         // The label always shows the hand total, never a meld total with a key card.
         _point.text = string.Format("{0}胡", GetPoint(isHand: true));
     }
+
+    /// <summary>
+    /// A hand card at the normal size; only a normal one can be operated on its own.
+    /// </summary>
+    public CardUI Add(Card card, bool isNormal = true)
+    {
+        return Add(card, CardUISizeType.Normal, isNormal);
+    }
 }

@@ -340,7 +340,7 @@ internal class GameNetworkController
                 UIMessageBox.ShowMessageBox("连接服务器失败", "暂时无法连接到游戏服务器！请检查网络是否通畅。", new MessageBoxButtonData("重试", (data) =>
                  {
                      Connect();
-                 }, ButtonColor.Red));
+                 }));
             }
         }
     }

@@ -150,7 +150,7 @@ public class UIWindowController : MonoBehaviour
 
     }
 
-    public static UIWindow CreateWindow(string name, UIWindowState state, object data)
+    public static UIWindow CreateWindow(string name, UIWindowState state, object data = null)
     {
         return CreateWindow(name, state, data, 0);
     }
@@ -185,7 +185,7 @@ public class UIWindowController : MonoBehaviour
         return msg.Window;
     }
 
-    public static bool SetWindowState(string name, UIWindowState state, object data)
+    public static bool SetWindowState(string name, UIWindowState state, object data = null)
     {
         UIWindowMessage msg = new UIWindowMessage()
         {

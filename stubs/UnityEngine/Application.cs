@@ -123,7 +123,9 @@ namespace UnityEngine
         {
             _scene = scene;
             _startFrame = Time.frameCount;
-            EngineHost.Updating += Tick;
+            isDone = scene == null;
+            if (scene != null)
+                EngineHost.Updating += Tick;
         }
 
         public bool allowSceneActivation { get; set; }
@@ -142,7 +144,7 @@ namespace UnityEngine
 
         void Tick()
         {
-            if (_scene == null || !allowSceneActivation || Time.frameCount <= _startFrame)
+            if (!allowSceneActivation || Time.frameCount <= _startFrame)
                 return;
             EngineHost.Updating -= Tick;
             isDone = true;

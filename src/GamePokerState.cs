@@ -1,0 +1,5 @@
+public enum GamePokerState
+{
+    NotStart,
+    PlayPoker,
+}

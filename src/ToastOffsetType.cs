@@ -1,0 +1,6 @@
+public enum ToastOffsetType
+{
+    Up,
+    Down,
+    FixUp,
+}

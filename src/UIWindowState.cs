@@ -1,0 +1,6 @@
+public enum UIWindowState
+{
+    None,
+    Show,
+    Hide,
+}
