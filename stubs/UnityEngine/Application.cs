@@ -40,8 +40,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// The folder of this device's own files; a run chooses it with UNITY_PERSISTENT_DATA_PATH,
-        /// else it is "Data" in the working folder.
+        /// The folder of this device's own files: "Data" in the working folder unless the host sets
+        /// another.
         /// </summary>
         public static string persistentDataPath
         {
@@ -49,8 +49,7 @@ namespace UnityEngine
             {
                 if (s_persistentDataPath == null)
                 {
-                    var path = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
-                    s_persistentDataPath = Path.GetFullPath(string.IsNullOrEmpty(path) ? "Data" : path);
+                    s_persistentDataPath = Path.GetFullPath("Data");
                     Directory.CreateDirectory(s_persistentDataPath);
                 }
                 return s_persistentDataPath;

@@ -470,7 +470,7 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
 
-        public Vector3 point { get; internal set; }
+        public Vector3 point { get; set; }
 
         public float distance { get; internal set; }
     }

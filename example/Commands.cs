@@ -1,0 +1,176 @@
+// The typed input of the host, one command a line:
+//   frames N                  runs N frames
+//   wait SECONDS              runs the loop for that long
+//   click PATH                an NGUI click on that object
+//   call Component.Method [ARGS]   calls a method of the active component, as an inspector-wired
+//                             event does; an argument may name an object by its path
+//   input PATH TEXT           types into a UIInput (its value, then submit)
+//   key KEYCODE               presses a key for a frame
+//   show                      prints the active objects with what a player would see
+//   quit                      ends
+// A path is object names joined by "/" from a scene root; a path's end is enough when it is unique.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+
+static class Commands
+{
+    public const string Prompt = ">";
+
+    /// <summary>
+    /// Runs one line; false once the host should end.
+    /// </summary>
+    public static bool Run(string line)
+    {
+        var parts = line.Trim().Split(new[] { ' ' }, 2);
+        var arg = parts.Length > 1 ? parts[1].Trim() : string.Empty;
+        try
+        {
+            switch (parts[0])
+            {
+                case "":
+                    break;
+                case "frames":
+                    EngineHost.RunFrames(int.Parse(arg));
+                    break;
+                case "wait":
+                    EngineHost.RunFor(double.Parse(arg, CultureInfo.InvariantCulture));
+                    break;
+                case "click":
+                    Click(Find(arg));
+                    break;
+                case "call":
+                    Call(arg);
+                    break;
+                case "input":
+                    var input = arg.Split(new[] { ' ' }, 2);
+                    Type(Find(input[0]).GetComponent<UIInput>(), input.Length > 1 ? input[1] : string.Empty);
+                    break;
+                case "key":
+                    Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg));
+                    EngineHost.RunFrames(1);
+                    break;
+                case "show":
+                    Console.Write(Show());
+                    break;
+                case "quit":
+                    return false;
+                default:
+                    Console.WriteLine("unknown command: " + parts[0]);
+                    break;
+            }
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine("error: " + e.Message);
+        }
+        return !EngineHost.QuitRequested;
+    }
+
+    public static string PathOf(GameObject go)
+    {
+        var path = go.name;
+        for (var t = go.transform.parent; t != null; t = t.parent)
+            path = t.name + "/" + path;
+        return path;
+    }
+
+    /// <summary>
+    /// The active object at that path, or the only active one whose path ends so.
+    /// </summary>
+    public static GameObject Find(string path)
+    {
+        var active = EngineHost.SceneObjects(false).Where(g => g.activeInHierarchy).ToList();
+        var found = active.FirstOrDefault(g => PathOf(g) == path);
+        if (found != null)
+            return found;
+        var ends = active.Where(g => PathOf(g).EndsWith("/" + path)).ToList();
+        if (ends.Count == 1)
+            return ends[0];
+        throw new ArgumentException(ends.Count == 0 ? "no active object " + path : "several objects end with " + path);
+    }
+
+    static void Click(GameObject go)
+    {
+        UICamera.lastHit = new RaycastHit { point = go.transform.position };
+        UICamera.Notify(go, "OnClick", null);
+    }
+
+    static void Type(UIInput input, string text)
+    {
+        input.value = text;
+        input.Submit();
+    }
+
+    static void Call(string arg)
+    {
+        var parts = arg.Split(' ');
+        var name = parts[0].Split('.');
+        var component = EngineHost.SceneObjects(false).Where(g => g.activeInHierarchy)
+            .SelectMany(g => g.GetComponents<MonoBehaviour>()).FirstOrDefault(c => c.GetType().Name == name[0]);
+        if (component == null)
+            throw new ArgumentException("no active " + name[0]);
+        var args = parts.Skip(1).ToArray();
+        var method = component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+            .First(m => m.Name == name[1] && m.GetParameters().Length == args.Length);
+        var values = method.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
+        var result = method.Invoke(component, values);
+        if (result is System.Collections.IEnumerator)
+            component.StartCoroutine((System.Collections.IEnumerator)result);
+        else if (method.ReturnType != typeof(void))
+            Console.WriteLine(result);
+    }
+
+    static object Convert(string text, System.Type type)
+    {
+        if (type == typeof(GameObject))
+            return Find(text);
+        if (typeof(Component).IsAssignableFrom(type))
+            return Find(text).GetComponent(type);
+        if (type.IsEnum)
+            return Enum.Parse(type, text);
+        return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>
+    /// The scene, the open windows, then each active object that shows something: label texts,
+    /// sprite names, textures, toggle and input values, disabled buttons.
+    /// </summary>
+    public static string Show()
+    {
+        var sb = new StringBuilder();
+        sb.AppendLine("scene " + Application.loadedLevelName);
+        var objects = EngineHost.SceneObjects(false).Where(g => g.activeInHierarchy).ToList();
+        foreach (var window in objects.Select(g => g.GetComponent<UIWindow>()).Where(w => w != null && !w.IsHidden))
+            sb.AppendLine("window " + window.WindowName);
+        foreach (var go in objects)
+        {
+            var what = new List<string>();
+            var label = go.GetComponent<UILabel>();
+            if (label != null && !string.IsNullOrEmpty(label.text))
+                what.Add("\"" + label.text.Replace("\n", "\\n") + "\"");
+            var sprite = go.GetComponent<UISprite>();
+            if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName))
+                what.Add("sprite " + sprite.spriteName);
+            var texture = go.GetComponent<UITexture>();
+            if (texture != null && texture.mainTexture != null)
+                what.Add("image " + texture.mainTexture.width + "x" + texture.mainTexture.height);
+            var toggle = go.GetComponent<UIToggle>();
+            if (toggle != null)
+                what.Add(toggle.value ? "[on]" : "[off]");
+            var input = go.GetComponent<UIInput>();
+            if (input != null)
+                what.Add("input \"" + input.value + "\"");
+            var button = go.GetComponent<UIButton>();
+            if (button != null && !button.isEnabled)
+                what.Add("(disabled)");
+            if (what.Count > 0)
+                sb.AppendLine(PathOf(go) + ": " + string.Join(" ", what));
+        }
+        return sb.ToString();
+    }
+}

@@ -1,0 +1,77 @@
+// What the Unity editor's scenes hold: a builder per scene name, registered with the engine
+// stand-in, which runs it when the scene loads.
+using UnityEngine;
+
+static class Scenes
+{
+    public const string TableScene = "TableScene";
+
+    public static void Register()
+    {
+        EngineHost.RegisterScene("LoginScene", LoginScene);
+        EngineHost.RegisterScene("LoadingScene", LoadingScene);
+        EngineHost.RegisterScene("HallScene", HallScene);
+        Windows.Register();
+    }
+
+    static void LoginScene()
+    {
+        var root = Ui.SceneRoot();
+        var login = Ui.Add<UILoginSceneViewModel>("Login", root);
+        var go = login.gameObject;
+        login.Logo = Ui.Sprite("Logo", go, "Logo");
+        login.Verson = Ui.Label("Version", go);
+        login.ConnectedState = Ui.Label("State", go, "正在连接服务器...");
+        login.ConnectedState.gameObject.SetActive(false);
+        login.WeixinLoginButton = Ui.Button("LoginButton", go, login, "OnClickLogin");
+        login.IsAgree = Ui.Toggle("Agree", go, true);
+        Ui.Label("Label", login.IsAgree.gameObject, "我已阅读并同意用户协议");
+        Ui.On(login.IsAgree.onChange, login, "SetLoginButton");
+        Ui.Button("AgreementButton", go, login, "OnClickAgreement");
+        login.Agreement = Ui.Obj("Agreement", go, false);
+        var scroll = Ui.Add<UIScrollView>("Scroll", login.Agreement);
+        scroll.gameObject.AddComponent<UIPanel>();
+        var text = Ui.Add<UIGetText>("Text", scroll.gameObject);
+        text.FileName = "AgreementText";
+        text.Text = text.gameObject.AddComponent<UILabel>();
+        Ui.Button("Close", login.Agreement, login, "OnClickHideAgreement");
+        login.NetworkConnecting = Ui.Add<UINetworkConnecting>("Connecting", go, false);
+        Ui.Label("Label", login.NetworkConnecting.gameObject, "正在连接...");
+
+        Ui.Obj("PlatformBridge").AddComponent<PlatformBridgeMessageHandler>();
+        Ui.Obj("Gotye").AddComponent<UIGotyeLitsener>();
+    }
+
+    static void LoadingScene()
+    {
+        var root = Ui.Obj("UIRoot");
+        root.AddComponent<UIRoot>();
+        Ui.Add<UISceneController>("SceneController", root);
+        Ui.Label("Loading", root, "加载中...");
+    }
+
+    static void HallScene()
+    {
+        var root = Ui.SceneRoot();
+        var hall = Ui.Add<UIHallSceneViewModel>("Hall", root);
+        var go = hall.gameObject;
+        hall.Image = Ui.Add<UITexture>("Avatar", go);
+        hall.Name = Ui.Label("Name", go);
+        hall.UID = Ui.Label("UID", go);
+        hall.Card = Ui.Label("Money", go);
+        hall.Notice = Ui.Label("Notice", go);
+        hall.Ver = Ui.Label("Version", go);
+        hall.New = Ui.Sprite("NewsBadge", go, "New").gameObject;
+        hall.AddMoneyButton = Ui.Button("AddMoney", go, hall, "OnClickBuyCard").gameObject;
+        hall.PaySign = Ui.Sprite("PaySign", hall.AddMoneyButton);
+        hall.CreateRoomButton = Ui.Button("CreateRoom", go, hall, "OnClickCreateRoom").GetComponent<UISprite>();
+        Ui.Button("JoinRoom", go, hall, "OnClickJoinRoom");
+        Ui.Button("News", go, hall, "OnClickNews");
+        Ui.Button("List", go, hall, "OnClickList");
+        hall.ButtonList = Ui.Obj("ButtonList", go, false);
+        Ui.Button("History", hall.ButtonList, hall, "OnClickCheckHistory");
+        Ui.Button("Help", hall.ButtonList, hall, "OnClickHelp");
+        Ui.Button("Setting", hall.ButtonList, hall, "OnClickSetting");
+        Ui.Button("Quit", hall.ButtonList, hall, "OnClickQuit");
+    }
+}
