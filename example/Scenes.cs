@@ -73,5 +73,32 @@ static class Scenes
         Ui.Button("Help", hall.ButtonList, hall, "OnClickHelp");
         Ui.Button("Setting", hall.ButtonList, hall, "OnClickSetting");
         Ui.Button("Quit", hall.ButtonList, hall, "OnClickQuit");
+        hall.Notice.gameObject.AddComponent<BoxCollider>();
+        hall.Notice.gameObject.AddComponent<UILabelClickUrlHelper>().Label = hall.Notice;
+
+        var broadcast = Ui.Add<UIScrollMessageController>("Broadcast", go);
+        broadcast.ID = string.Empty;
+        broadcast.Container = broadcast.gameObject.AddComponent<UIPanel>();
+        broadcast.Container.SetRect(0, 0, 800, 40);
+        broadcast.MessageText = Ui.Label("Text", broadcast.gameObject);
+
+        var ranking = Ui.Add<UIPopupLayer>("Ranking", go);
+        ranking.LayerName = "Ranking";
+        ranking.Panel = ranking.gameObject.AddComponent<UIPanel>();
+        ranking.DisablehiddenLayer = true;
+        Ui.Button("Rank", go, ranking, "Show");
+        Ui.Button("Close", ranking.gameObject, ranking, "Hide");
+        var list = Ui.Add<UIRankingPanel>("RankList", ranking.gameObject);
+        list.ScrollView = Ui.Add<UIScrollView>("Scroll", list.gameObject);
+        list.ScrollView.gameObject.AddComponent<UIPanel>().SetRect(0, -300, 600, 700);
+        list.Container = Ui.Add<UIGrid>("Grid", list.ScrollView.gameObject);
+        list.Container.arrangement = UIGrid.Arrangement.Vertical;
+        list.Container.cellHeight = 60;
+        for (int i = 0; i < 10; i++)
+            HallWindows.RankItem("Row" + i, list.Container.gameObject);
+        list.MyRank = HallWindows.RankItem("MyRank", list.gameObject);
+
+        Ui.Add<UIScreenShotController>("ScreenShot", root).showCamera = root.GetComponentInChildren<Camera>();
+        DarkTonic.MasterAudio.MasterAudio.AddSoundGroup("Audio_Button_Click", "Sound");
     }
 }

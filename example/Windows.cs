@@ -8,6 +8,7 @@ static class Windows
     public static void Register()
     {
         Prefab("MessageBox", MessageBox);
+        HallWindows.Register();
     }
 
     static void Prefab(string name, Func<GameObject> builder)

@@ -337,9 +337,9 @@ internal static class CacheFileManager
         DebugOutput.LogError("finalUrl:" + url);
         var www = new WWW(url);
         var endTime = DateTime.Now + TimeSpan.FromSeconds(30);
-        // Keeps yielding until the request is done. The elapsed-time term also keeps the loop
-        // running past the deadline.
-        while (!www.isDone || DateTime.Now > endTime)
+        // Keeps yielding until the request is done or 30 s have passed; a download that times out
+        // is handed back unfinished.
+        while (!www.isDone && DateTime.Now < endTime)
         {
             yield return 1;
         }

@@ -261,7 +261,8 @@ internal class GameNetworkController
     public void ReConnect()
     {
         _connector = null;//清空连接器，从头重新连接
-        _currentNetworkState = NetworkState.DISCONNECTED;
+        _isInGame = false;
+        this.CurrentClient = new PomeloClient();//需要重新创建Client，之前的Client不能再调用initClient方法
         Connect();
     }
 

@@ -71,7 +71,7 @@ public static class NavigateManager
                     UIWindowController.SetWindowState(content, UIWindowState.Show);
                     break;
                 case "hide":
-                    UIWindowController.SetWindowState(content, UIWindowState.None);
+                    UIWindowController.SetWindowState(content, UIWindowState.Hide);
                     break;
                 case "create":
                     UIWindowController.CreateWindow(content, UIWindowState.None);
