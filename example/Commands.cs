@@ -6,6 +6,8 @@
 //                             event does; an argument may name an object by its path
 //   input PATH TEXT           types into a UIInput (its value, then submit)
 //   key KEYCODE               presses a key for a frame
+//   drag PATH DX DY           presses the mouse on that object, moves it by DX DY screen pixels
+//                             (up is positive) and lets go
 //   show                      prints the active objects with what a player would see
 //   quit                      ends
 // A path is object names joined by "/" from a scene root; a path's end is enough when it is unique.
@@ -49,6 +51,10 @@ static class Commands
                 case "input":
                     var input = arg.Split(new[] { ' ' }, 2);
                     Type(Find(input[0]).GetComponent<UIInput>(), input.Length > 1 ? input[1] : string.Empty);
+                    break;
+                case "drag":
+                    var drag = arg.Split(' ');
+                    Drag(Find(drag[0]), float.Parse(drag[1], CultureInfo.InvariantCulture), float.Parse(drag[2], CultureInfo.InvariantCulture));
                     break;
                 case "key":
                     Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg));
@@ -98,6 +104,26 @@ static class Commands
     {
         UICamera.lastHit = new RaycastHit { point = go.transform.position };
         UICamera.Notify(go, "OnClick", null);
+    }
+
+    /// <summary>
+    /// The mouse goes down on the object's screen point, moves in five steps, then comes up.
+    /// </summary>
+    static void Drag(GameObject go, float dx, float dy)
+    {
+        var camera = UICamera.mainCamera;
+        var unit = camera.orthographicSize * 2 / Screen.height;
+        var offset = go.transform.position - camera.transform.position;
+        var start = new Vector3(offset.x / unit + Screen.width / 2f, offset.y / unit + Screen.height / 2f);
+        Input.SetMouse(start, true);
+        EngineHost.RunFrames(2);
+        for (int i = 1; i <= 5; i++)
+        {
+            Input.SetMouse(start + new Vector3(dx, dy) * (i / 5f), true);
+            EngineHost.RunFrames(1);
+        }
+        Input.SetMouse(start + new Vector3(dx, dy), false);
+        EngineHost.RunFrames(2);
     }
 
     static void Type(UIInput input, string text)

@@ -121,7 +121,7 @@ static class HallWindows
         foreach (var value in new[] { "1", "2", "3", "4", "5", "6", "7", "8", "9", "重输", "0", "Back" })
         {
             var key = Ui.Clickable("Key" + value, grid.gameObject, value).AddComponent<UICustomKey>();
-            key.Value = key.GetComponentInChildren<UILabel>();
+            key.Value = key.gameObject.GetComponentInChildren<UILabel>(true);
         }
         return grid;
     }

@@ -4,13 +4,13 @@ using UnityEngine;
 
 static class Scenes
 {
-    public const string TableScene = "TableScene";
-
     public static void Register()
     {
         EngineHost.RegisterScene("LoginScene", LoginScene);
         EngineHost.RegisterScene("LoadingScene", LoadingScene);
         EngineHost.RegisterScene("HallScene", HallScene);
+        TableScene.Register();
+        TableWindows.Register();
         Windows.Register();
     }
 

@@ -98,6 +98,7 @@ static class Ui
         root.AddComponent<UIRoot>();
         root.AddComponent<UIPanel>();
         var camera = Add<Camera>("Camera", root);
+        camera.transform.localPosition = new Vector3(0, 0, -1000);
         camera.gameObject.AddComponent<UICamera>();
         Add<UISceneController>("SceneController", root);
         Add<UIWindowController>("Windows", root).gameObject.AddComponent<UIPanel>();

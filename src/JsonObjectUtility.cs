@@ -56,10 +56,11 @@ public static class JsonObjectUtility
     public static PlayerInfoData GetPlayerInfoData(this JsonObject obj, string key)
     {
         var player = obj.GetJsonObject(key);
-        if (player == null)
-        {
-            return null;
-        }
+        return player == null ? null : ToPlayerInfoData(player);
+    }
+
+    internal static PlayerInfoData ToPlayerInfoData(JsonObject player)
+    {
         var info = new PlayerInfoData(player.Get<int>("uid"))
         {
             NickName = player.Get<string>("nickName"),

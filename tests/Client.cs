@@ -51,6 +51,11 @@ sealed class Client : IDisposable
     public string Folder { get; private set; }
 
     /// <summary>
+    /// The signed-in player's uid, once the hall has shown it.
+    /// </summary>
+    public int Uid { get; set; }
+
+    /// <summary>
     /// What the last command printed.
     /// </summary>
     public string Output { get; private set; }

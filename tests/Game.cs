@@ -2,6 +2,7 @@ extern alias server;
 
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
 
@@ -64,7 +65,40 @@ static class Game
     {
         var client = Started(prefs);
         client.Run("click LoginButton");
-        Assert.True(client.WaitFor("scene HallScene"), client.Output);
+        Assert.True(client.WaitFor("Hall/UID: \"UID:"), client.Output);
+        client.Uid = int.Parse(Regex.Match(client.Output, "Hall/UID: \"UID:(\\d+)").Groups[1].Value);
+        return client;
+    }
+
+    /// <summary>
+    /// A new player who created a room and sits at its table.
+    /// </summary>
+    public static Client Owner()
+    {
+        var client = InHall();
+        client.Run("click CreateRoom");
+        client.Run("wait 0.3");
+        client.Run("click Create");
+        Assert.True(client.WaitFor("Seat0/Info/Name"), client.Output);
+        return client;
+    }
+
+    public static server::GameServer.Table TableOf(Client client)
+    {
+        return Server.State.Tables.Values.First(t => t.Seats.Contains(client.Uid));
+    }
+
+    /// <summary>
+    /// A new player who joined that table by typing its number on the keypad.
+    /// </summary>
+    public static Client Joiner(Client owner)
+    {
+        var client = InHall();
+        client.Run("click JoinRoom");
+        client.Run("wait 0.3");
+        foreach (var digit in TableOf(owner).Id)
+            client.Run("click Key" + digit);
+        Assert.True(client.WaitFor("Seat0/Info/Name"), client.Output);
         return client;
     }
 }

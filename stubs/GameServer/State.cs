@@ -390,7 +390,7 @@ namespace GameServer
                 table.Users[i] = Table.EmptyUser(0);
             }
             table.State = J.Of("playingUid", 0, "playingTimeLeft", 0, "updateTime", 0L, "playingState", 0, "round", 0,
-                "serverTime", 0L, "ownerUid", owner.Uid, "zuid", 0, "zCard", 0, "left", 0, "waiting", false);
+                "serverTime", 0L, "ownerUid", owner.Uid, "zuid", owner.Uid, "zCard", 0, "left", 0, "waiting", false);
             table.Config = J.Of("title", title, "baseRatio", J.Int(Data.TableConfig, "baseRatio", 1),
                 "baseTimer", J.Dbl(Data.TableConfig, "baseTimer", 15), "tableInfo", table.Info,
                 "feedback", J.Str(Data.TableConfig, "feedback") ?? "", "dice", J.Int(Data.TableConfig, "dice", 0));

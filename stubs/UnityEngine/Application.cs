@@ -106,6 +106,8 @@ namespace UnityEngine
         internal static void Log(string condition, string stackTrace, LogType type)
         {
             Console.WriteLine(type == LogType.Log ? condition : "[" + type + "] " + condition);
+            if (type == LogType.Exception)
+                Console.WriteLine(stackTrace);
             logMessageReceived?.Invoke(condition, stackTrace, type);
         }
     }
