@@ -10,7 +10,8 @@
 //                             (up is positive) and lets go
 //   show                      prints the active objects with what a player would see
 //   quit                      ends
-// A path is object names joined by "/" from a scene root; a path's end is enough when it is unique.
+// A path is object names joined by "/" from a scene root ("#N" picks the N-th of siblings with
+// one name); a path's end is enough when it is unique.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -77,11 +78,23 @@ static class Commands
         return !EngineHost.QuitRequested;
     }
 
+    /// <summary>
+    /// Names joined by "/"; among siblings of one name, each gets "#" and its place, from 0.
+    /// </summary>
     public static string PathOf(GameObject go)
     {
-        var path = go.name;
-        for (var t = go.transform.parent; t != null; t = t.parent)
-            path = t.name + "/" + path;
+        string path = null;
+        for (var t = go.transform; t != null; t = t.parent)
+        {
+            var name = t.name;
+            if (t.parent != null)
+            {
+                var same = t.parent.Children().Where(c => c.name == t.name).ToList();
+                if (same.Count > 1)
+                    name += "#" + same.IndexOf(t);
+            }
+            path = path == null ? name : name + "/" + path;
+        }
         return path;
     }
 
@@ -98,6 +111,11 @@ static class Commands
         if (ends.Count == 1)
             return ends[0];
         throw new ArgumentException(ends.Count == 0 ? "no active object " + path : "several objects end with " + path);
+    }
+
+    static IEnumerable<Transform> Children(this Transform t)
+    {
+        return t.Cast<Transform>();
     }
 
     static void Click(GameObject go)
@@ -162,6 +180,11 @@ static class Commands
         return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
     }
 
+    static string Hex(Color c)
+    {
+        return "#" + string.Concat(new[] { c.r, c.g, c.b }.Select(v => Mathf.RoundToInt(v * 255).ToString("X2")));
+    }
+
     /// <summary>
     /// The scene, the open windows, then each active object that shows something: label texts,
     /// sprite names, textures, toggle and input values, disabled buttons.
@@ -178,7 +201,7 @@ static class Commands
             var what = new List<string>();
             var label = go.GetComponent<UILabel>();
             if (label != null && !string.IsNullOrEmpty(label.text))
-                what.Add("\"" + label.text.Replace("\n", "\\n") + "\"");
+                what.Add("\"" + label.text.Replace("\n", "\\n") + "\"" + (label.color != Color.white ? " " + Hex(label.color) : ""));
             var sprite = go.GetComponent<UISprite>();
             if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName))
                 what.Add("sprite " + sprite.spriteName);

@@ -1,5 +1,6 @@
 // What the Unity editor's scenes hold: a builder per scene name, registered with the engine
 // stand-in, which runs it when the scene loads.
+using System.Collections.Generic;
 using UnityEngine;
 
 static class Scenes
@@ -40,6 +41,27 @@ static class Scenes
 
         Ui.Obj("PlatformBridge").AddComponent<PlatformBridgeMessageHandler>();
         Ui.Obj("Gotye").AddComponent<UIGotyeLitsener>();
+        SoundGroups();
+    }
+
+    /// <summary>
+    /// The sound groups of the persistent Master Audio object, all on the "Sound" bus that the
+    /// sound setting mutes.
+    /// </summary>
+    static void SoundGroups()
+    {
+        var names = new List<string> { "Audio_Button_Click", "Audio_Card_Click", "Audio_Out_Card", "Audio_You_Win", "Audio_You_Lose" };
+        foreach (var who in new[] { "M", "W" })
+        {
+            for (int i = 1; i <= 20; i++)
+                names.Add("Audio_eqs_readcard_" + i + "_" + who);
+            for (int i = 1; i <= 15; i++)
+                names.Add("Audio_eqs_chat_" + i.ToString("00") + "_" + who);
+            foreach (var meld in new[] { "Chi", "Dui", "Kai", "Hu" })
+                names.Add("Audio" + meld + who);
+        }
+        foreach (var name in names)
+            DarkTonic.MasterAudio.MasterAudio.AddSoundGroup(name, "Sound");
     }
 
     static void LoadingScene()
@@ -99,6 +121,5 @@ static class Scenes
         list.MyRank = HallWindows.RankItem("MyRank", list.gameObject);
 
         Ui.Add<UIScreenShotController>("ScreenShot", root).showCamera = root.GetComponentInChildren<Camera>();
-        DarkTonic.MasterAudio.MasterAudio.AddSoundGroup("Audio_Button_Click", "Sound");
     }
 }

@@ -15,7 +15,7 @@ static class TableScene
 
     static GameObject CardUIPrefab()
     {
-        var go = Ui.Obj("CardUI", null, false);
+        var go = Ui.Obj("CardUI");
         var card = go.AddComponent<CardUI>();
         card._normalView = CardView("Normal", go, CardUI.WidthOfNormal, CardUI.HeightOfNormal, "Indication");
         card._bigView = CardView("Big", go, 124, 130, "IndicationUp", "IndicationDown");
@@ -38,21 +38,20 @@ static class TableScene
 
     static GameObject CardsUIPrefab()
     {
-        var go = Ui.Obj("CardsUI", null, false);
+        var go = Ui.Obj("CardsUI");
         var cards = go.AddComponent<CardsUI>();
         cards._pointUI = Ui.Obj("Point", go, false);
         cards._point = Ui.Label("Label", cards._pointUI);
         return go;
     }
 
-    static CardsUI Cards(string name, GameObject parent, float x, float y, CardsUIOrientation orientation)
+    public static CardsUI Cards(string name, GameObject parent, float x, float y, CardsUIOrientation orientation)
     {
         var cards = Object.Instantiate(Resources.Load<GameObject>("Prefabs/CardsUI")).GetComponent<CardsUI>();
         cards.name = name;
         cards.transform.parent = parent.transform;
         cards.transform.localPosition = new Vector3(x, y);
         cards._orientation = orientation;
-        cards.gameObject.SetActive(true);
         return cards;
     }
 
@@ -183,10 +182,23 @@ static class TableScene
         table._chowUI.transform.localPosition = new Vector3(0, 100);
         table._chowUI._chowView = Ui.Obj("Chow", table._chowUI.gameObject);
         table._chowUI._followView1 = Ui.Obj("Follow1", table._chowUI.gameObject);
+        table._chowUI._followView1.transform.localPosition = new Vector3(150, 0);
         table._chowUI._followView2 = Ui.Obj("Follow2", table._chowUI.gameObject);
+        table._chowUI._followView2.transform.localPosition = new Vector3(300, 0);
         table._chowUI._chowEvent = new ChowUIChowEvent();
         table._chowUI._chowEvent.AddListener(table.OnChow);
         Ui.Button("Cancel", table._chowUI.gameObject, table._chowUI, "OnCancelButtonClicked");
         table._chowUI.gameObject.SetActive(false);
+
+        var effects = Ui.Add<UIGameEffectController>("Effects", go);
+        effects.EffectRoot = effects.transform;
+        effects.TemplatesRoot = Ui.Obj("Templates", effects.gameObject).transform;
+        foreach (var key in new[] { "Chow", "Pong", "Kong", "Win", "Self-drawnWin", "Loser" })
+        {
+            var effect = Ui.Add<UIGameEffect_Text>(key, effects.TemplatesRoot.gameObject);
+            effect.Key = key;
+            effect.Text = Ui.Sprite("Text", effect.gameObject, "Effect_" + key);
+        }
+        Ui.Add<UIScreenShotController>("ScreenShot", root).showCamera = root.GetComponentInChildren<Camera>();
     }
 }

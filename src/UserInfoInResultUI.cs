@@ -41,19 +41,17 @@ public class UserInfoInResultUI : MonoBehaviour
 		if(score > 0)
 		{
 			_scoreLabel.text = "+" + scoreStr;
-			// The green and blue parts divide by 225, so channels can exceed 1 and the colours are
-			// not the plain 0 to 255 values.
-			_scoreLabel.color = new Color(250 / 255.0f, 91 / 225.0f, 91 / 225.0f);
+			_scoreLabel.color = new Color(250 / 255.0f, 91 / 255.0f, 91 / 255.0f);
 		}
 		else if(score == 0)
 		{
 			_scoreLabel.text = scoreStr;
-			_scoreLabel.color = new Color(255 / 255.0f, 255 / 225.0f, 255 / 225.0f);
+			_scoreLabel.color = new Color(255 / 255.0f, 255 / 255.0f, 255 / 255.0f);
 		}
 		else
 		{
 			_scoreLabel.text = scoreStr;
-			_scoreLabel.color = new Color((255 / 255.0f), (248 / 225.0f), (57 / 225.0f));
+			_scoreLabel.color = new Color((255 / 255.0f), (248 / 255.0f), (57 / 255.0f));
 		}
 
 	}

@@ -60,12 +60,18 @@ sealed class Client : IDisposable
     /// </summary>
     public string Output { get; private set; }
 
+    /// <summary>
+    /// All it printed so far.
+    /// </summary>
+    public StringBuilder Log { get; } = new StringBuilder();
+
     string ReadToPrompt()
     {
         var sb = new StringBuilder();
         string line;
         while (_lines.TryTake(out line, TimeSpan.FromSeconds(90)) && line != ">")
             sb.AppendLine(line);
+        Log.Append(sb);
         return sb.ToString();
     }
 

@@ -30,17 +30,17 @@ static class Game
     /// <summary>
     /// The messages the server got on that route, their bodies as JSON text.
     /// </summary>
-    public static string[] Received(string route)
+    public static string[] Received(string route, int uid = 0)
     {
-        return Server.GetReceived().Where(m => m.Route == route).Select(m => m.Body).ToArray();
+        return Server.GetReceived().Where(m => m.Route == route && (uid == 0 || m.Uid == uid)).Select(m => m.Body).ToArray();
     }
 
-    public static bool WaitReceived(string route, string part, double seconds = 10)
+    public static bool WaitReceived(string route, string part, double seconds = 10, int uid = 0)
     {
         var end = DateTime.Now.AddSeconds(seconds);
         while (DateTime.Now < end)
         {
-            if (Received(route).Any(b => b.Contains(part)))
+            if (Received(route, uid).Any(b => b.Contains(part)))
                 return true;
             Thread.Sleep(50);
         }

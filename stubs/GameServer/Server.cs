@@ -598,6 +598,26 @@ namespace GameServer
                     foreach (var table in tables)
                     {
                         var copy = J.Copy(body);
+                        if (route == "GameTable.OnInitTableState")
+                        {
+                            var typed = copy;
+                            copy = InitTableState(table);
+                            foreach (var pair in typed)
+                            {
+                                var inner = pair.Value as JsonObject;
+                                if (inner != null && copy[pair.Key] is JsonObject)
+                                {
+                                    foreach (var field in inner)
+                                    {
+                                        ((JsonObject)copy[pair.Key])[field.Key] = field.Value;
+                                    }
+                                }
+                                else
+                                {
+                                    copy[pair.Key] = pair.Value;
+                                }
+                            }
+                        }
                         Mirror(table, route, copy);
                         sent += PushTable(table, route, copy, route != "GameTable.OnUpdatePlayers");
                     }
@@ -616,7 +636,8 @@ namespace GameServer
 
         /// <summary>
         /// Keeps the table's state and seats' data as a typed body sets them, for a later
-        /// OnInitTableState.
+        /// OnInitTableState. A typed OnInitTableState gives only what changes (an object's fields,
+        /// or a whole array); the rest is the table as it stands.
         /// </summary>
         void Mirror(Table table, string route, JsonObject body)
         {
@@ -649,9 +670,15 @@ namespace GameServer
                     }
                 }
             }
-            else if (route == "GameTable.OnInitTableState" && body.ContainsKey("step"))
+            else if (route == "GameTable.OnInitTableState")
             {
                 table.Step = J.Int(body, "step", table.Step);
+                table.State = J.Obj(body, "state");
+                var users = J.Arr(body, "users").OfType<JsonObject>().ToList();
+                for (var i = 0; i < users.Count && i < Table.SeatCount; i++)
+                {
+                    table.Users[i] = users[i];
+                }
             }
         }
 
