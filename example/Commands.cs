@@ -8,6 +8,9 @@
 //   key KEYCODE               presses a key for a frame
 //   drag PATH DX DY           presses the mouse on that object, moves it by DX DY screen pixels
 //                             (up is positive) and lets go
+//   hold PATH SECONDS         an NGUI press on that object, held for that long, then released
+//   voice UID MS              a voice clip of MS milliseconds from the player UID reaches the
+//                             voice chat room (Gotye) this device is in
 //   show                      prints the active objects with what a player would see
 //   quit                      ends
 // A path is object names joined by "/" from a scene root; a path's end is enough when it is unique.
@@ -55,6 +58,20 @@ static class Commands
                 case "drag":
                     var drag = arg.Split(' ');
                     Drag(Find(drag[0]), float.Parse(drag[1], CultureInfo.InvariantCulture), float.Parse(drag[2], CultureInfo.InvariantCulture));
+                    break;
+                case "hold":
+                    var hold = arg.Split(' ');
+                    Hold(Find(hold[0]), double.Parse(hold[1], CultureInfo.InvariantCulture));
+                    break;
+                case "voice":
+                    var voice = arg.Split(' ');
+                    gotye.GotyeAPI.GetInstance().Receive(new gotye.GotyeMessage
+                    {
+                        Type = gotye.GotyeMessageType.Audio,
+                        Sender = new gotye.GotyeUser(voice[0]),
+                        Media = new gotye.GotyeMedia { Duration = int.Parse(voice[1]) },
+                    });
+                    EngineHost.RunFrames(1);
                     break;
                 case "key":
                     Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg));
@@ -104,6 +121,14 @@ static class Commands
     {
         UICamera.lastHit = new RaycastHit { point = go.transform.position };
         UICamera.Notify(go, "OnClick", null);
+    }
+
+    static void Hold(GameObject go, double seconds)
+    {
+        UICamera.Notify(go, "OnPress", true);
+        EngineHost.RunFor(seconds);
+        UICamera.Notify(go, "OnPress", false);
+        EngineHost.RunFrames(1);
     }
 
     /// <summary>

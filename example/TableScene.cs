@@ -95,6 +95,7 @@ static class TableScene
         seat.GroupSign = new[] { Ui.Sprite("Group1", go), Ui.Sprite("Group2", go) };
         seat._banker = Ui.Sprite("Banker", go, "Banker").gameObject;
         seat._highlighting = Ui.Sprite("Turn", go, "Turn").gameObject;
+        SpeakerSign(go);
         return seat;
     }
 
@@ -188,5 +189,58 @@ static class TableScene
         table._chowUI._chowEvent.AddListener(table.OnChow);
         Ui.Button("Cancel", table._chowUI.gameObject, table._chowUI, "OnCancelButtonClicked");
         table._chowUI.gameObject.SetActive(false);
+        Social(table, go);
+    }
+
+    /// <summary>
+    /// The chat, location and voice buttons, the recording sign, the chat window template and the
+    /// quick chat sounds.
+    /// </summary>
+    static void Social(GameTableViewModel table, GameObject go)
+    {
+        var chat = Cooling("Chat", go, "Chat");
+        Ui.On(chat.onClick, table, "OnClickChat");
+        var windows = go.transform.parent.GetComponentInChildren<UIWindowController>();
+        windows.WindowTemplates.Add(TableWindows.ChatWindow(windows.gameObject, chat));
+        foreach (var data in new GameChatController().SoundDatas.Values)
+            DarkTonic.MasterAudio.MasterAudio.AddSoundGroup(data.SoundFileName, "Sound");
+
+        Ui.Label("Label", Ui.Button("Location", go, table, "OnLocationButtonClicked").gameObject, "定位");
+        Ui.Label("Label", Ui.Button("VoiceBusy", go, table, "VoiceBusy").gameObject, "语音");
+        var voice = Ui.Add<UIGotyeOperation>("Voice", go);
+        var talk = Cooling("Talk", voice.gameObject, "Record");
+        Ui.On(talk.onPress, voice, "TalkingStart");
+        Ui.On(talk.onRelease, voice, "TalkingStop");
+        voice.TalkButton = talk.gameObject;
+        voice.RecordingSign = Ui.Obj("Recording", go, false);
+        Ui.Label("Label", voice.RecordingSign, "正在录音...");
+        voice.RecordingSign.AddComponent<UIRecordSign>().Progress = Ui.Sprite("Progress", voice.RecordingSign, "Progress");
+    }
+
+    /// <summary>
+    /// A button with a cooldown, keyed for StartCooling messages.
+    /// </summary>
+    static UICoolingComponent Cooling(string name, GameObject parent, string key)
+    {
+        var go = Ui.Obj(name, parent, false);
+        var cooling = go.AddComponent<UICoolingComponent>();
+        cooling.colider = go.AddComponent<BoxCollider>();
+        cooling.ButtonView = Ui.Sprite("View", go, name);
+        cooling.Key = key;
+        cooling.CD = 3;
+        cooling.Text = "操作太频繁，请稍后再试！";
+        go.SetActive(true);
+        return cooling;
+    }
+
+    /// <summary>
+    /// The sign a seat shows while its player's voice clip plays.
+    /// </summary>
+    static void SpeakerSign(GameObject seat)
+    {
+        var sign = seat.AddComponent<UISpeakerSign>();
+        sign.Container = Ui.Obj("Speaker", seat, false);
+        sign.Icon = Ui.Sprite("Icon", sign.Container, "Speaker");
+        sign.Duration = Ui.Label("Duration", sign.Container);
     }
 }
