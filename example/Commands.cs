@@ -13,8 +13,8 @@
 //                             voice chat room (Gotye) this device is in
 //   show                      prints the active objects with what a player would see
 //   quit                      ends
-// A path is object names joined by "/" from a scene root ("#N" picks the N-th of siblings with
-// one name); a path's end is enough when it is unique.
+// A path is object names joined by "/" from a scene root ("#N" picks the N-th, from 0, of
+// siblings with one name; the first has none); a path's end is enough when it is unique.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -96,7 +96,8 @@ static class Commands
     }
 
     /// <summary>
-    /// Names joined by "/"; among siblings of one name, each gets "#" and its place, from 0.
+    /// Names joined by "/"; among siblings of one name, each after the first gets "#" and its
+    /// place (1, 2 …).
     /// </summary>
     public static string PathOf(GameObject go)
     {
@@ -106,9 +107,9 @@ static class Commands
             var name = t.name;
             if (t.parent != null)
             {
-                var same = t.parent.Children().Where(c => c.name == t.name).ToList();
-                if (same.Count > 1)
-                    name += "#" + same.IndexOf(t);
+                var index = t.parent.Children().Where(c => c.name == t.name).ToList().IndexOf(t);
+                if (index > 0)
+                    name += "#" + index;
             }
             path = path == null ? name : name + "/" + path;
         }

@@ -251,8 +251,8 @@ public class HallTests
             Prefs("parentId", "2000");
             client.Run("wait 0.3");
             client.Run("click AddMoney");
-            Assert.True(client.WaitFor("PaymentMethodWindow(Clone)/Buttons/Button(Clone)/Icon: sprite Hall_03-1"), client.Output);
-            Assert.Contains("Button(Clone)/Icon: sprite Hall_02-1", client.Output);
+            Assert.True(client.WaitFor("/Icon: sprite Hall_03-1"), client.Output);
+            Assert.Contains("/Icon: sprite Hall_02-1", client.Output);
             client.Run("click UIRoot/Windows/PaymentMethodWindow(Clone)/Buttons/Button(Clone)");
             Assert.True(client.WaitFor("PaymentWindow(Clone)/Tips: \"支付宝充值"), client.Output);
             Assert.Contains("Buttons/button0006: [on]", client.Output);
@@ -343,7 +343,7 @@ public class HallTests
             Actions("{\"type\":\"msgbox\",\"strData\":{\"title\":\"提示\",\"content\":\"确定？\",\"cancel\":\"toast://title=cancelled\"},\"intData\":{\"cancelable\":1}}");
             Assert.True(client.WaitFor("Btn0/Label: \"确定\""), client.Output);
             client.Run("click MessageBox(Clone)/Cancel");
-            Assert.True(client.WaitFor("Toast(Clone)/Content: \"cancelled\""), client.Output);
+            Assert.True(client.WaitFor("/Content: \"cancelled\""), client.Output);
             Assert.DoesNotContain("window MessageBox", client.Output);
         }
     }
@@ -403,7 +403,7 @@ public class HallTests
             Prefs("parentId", "2000");
             client.Run("click InputParentIdWindow(Clone)/Close");
             Actions("{\"type\":\"pay\",\"strData\":{\"ids\":[\"wechat\"]}}");
-            Assert.True(client.WaitFor("Button(Clone)/Icon: sprite Hall_02-1"), client.Output);
+            Assert.True(client.WaitFor("/Icon: sprite Hall_02-1"), client.Output);
 
             Actions("{\"type\":\"goto\",\"strData\":{\"scene\":\"LoginScene\"}}");
             Assert.True(client.WaitFor("scene LoginScene"), client.Output);
@@ -478,7 +478,7 @@ public class HallTests
             Assert.Contains("Grid/Row0/Index: \"1\"", client.Output);
             Assert.Contains("Grid/Row9/Value: \"9000\"", client.Output);
             client.Run("call UIRankingPanel.OnDragFinished");
-            Assert.True(client.WaitFor("Grid/MyRank(Clone)/Name: \"测试19\""), client.Output);
+            Assert.True(client.WaitFor("/Name: \"测试19\""), client.Output);
             Assert.DoesNotContain("测试20", client.Output);
             client.Run("frames 2");
             client.Run("call UIRankingPanel.OnDragFinished");

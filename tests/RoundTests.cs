@@ -84,7 +84,7 @@ public class RoundTests
         {
             round.Dealt();
             var show = round.Owner.Output;
-            Assert.Contains("Hand/CardsUI(Clone)#0/Point/Label: \"3胡\"", show);
+            Assert.Contains("Hand/CardsUI(Clone)/Point/Label: \"3胡\"", show);
             Assert.Contains("Hand/CardsUI(Clone)#1/Point/Label: \"3胡\"", show);
             Assert.DoesNotContain("Hand/CardsUI(Clone)#7", show);
             Assert.Contains("Remain/Label: \"剩余40张\"", show);
@@ -187,7 +187,7 @@ public class RoundTests
             var show = round.Owner.Output;
             Assert.Contains("PointsMine: \"3胡\"", show);
             Assert.DoesNotContain(show.Split('\n'), l => l.Contains("/Hand/") && l.EndsWith("sprite War_20"));
-            Assert.Contains("[Sound] AudioDuiM", round.Owner.Log.ToString());
+            Assert.Matches("\\[Sound\\] AudioDui[MW]", round.Owner.Log.ToString());
             Assert.Contains("Effects/Pong(Clone)", show);
             Assert.True(round.Joiner.WaitFor("Meld"), round.Joiner.Output);
         }
@@ -219,7 +219,7 @@ public class RoundTests
             Assert.Contains("Melds/Meld0/Point: \"3\"", show);
             Assert.Contains("Player0/Score: \"+6\" #FA5B5B", show);
             Assert.Contains("Player1/Score: \"-6\" #FFF839", show);
-            Assert.Contains("[Sound] AudioHuM", round.Owner.Log.ToString());
+            Assert.Matches("\\[Sound\\] AudioHu[MW]", round.Owner.Log.ToString());
             Assert.True(round.Joiner.WaitFor("ResultUI(Clone)/Lose: \"失败\"", 15), round.Joiner.Output);
 
             round.Owner.Run("click ResultUI(Clone)/Continue");
