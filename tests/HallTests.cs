@@ -339,6 +339,7 @@ public class HallTests
             Assert.Contains("Btn1/Label: \"稍后\"", client.Output);
             Assert.True(client.WaitFor("Toast(Clone)/Content: \"got\""), client.Output);
             Assert.DoesNotContain("window MessageBox", client.Output);
+            client.Run("wait 0.5");
 
             Actions("{\"type\":\"msgbox\",\"strData\":{\"title\":\"提示\",\"content\":\"确定？\",\"cancel\":\"toast://title=cancelled\"},\"intData\":{\"cancelable\":1}}");
             Assert.True(client.WaitFor("Btn0/Label: \"确定\""), client.Output);
