@@ -84,14 +84,8 @@ namespace UnityEngine
             return new AsyncOperation(levelName);
         }
 
-        /// <summary>
-        /// The URLs opened, newest last.
-        /// </summary>
-        public static readonly List<string> OpenedUrls = new List<string>();
-
         public static void OpenURL(string url)
         {
-            OpenedUrls.Add(url);
             Console.WriteLine("[OpenURL] " + url);
         }
 
@@ -190,7 +184,6 @@ namespace UnityEngine
     public static class SleepTimeout
     {
         public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
     }
 
     public static class SystemInfo
@@ -297,11 +290,8 @@ namespace UnityEngine
 
     public static class Handheld
     {
-        public static int Vibrations { get; private set; }
-
         public static void Vibrate()
         {
-            Vibrations++;
             Console.WriteLine("[Vibrate]");
         }
     }
@@ -390,12 +380,6 @@ namespace UnityEngine
         {
             object value;
             return Prefs.TryGetValue(key, out value) && value is int ? (int)value : defaultValue;
-        }
-
-        public static float GetFloat(string key, float defaultValue)
-        {
-            object value;
-            return Prefs.TryGetValue(key, out value) && value is float ? (float)value : defaultValue;
         }
 
         public static string GetString(string key)

@@ -90,11 +90,6 @@ namespace UnityEngine
         {
             _gameObject.SendMessage(methodName, value, options);
         }
-
-        public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
-        {
-            _gameObject.BroadcastMessage(methodName, value, options);
-        }
     }
 
     public class Behaviour : Component
@@ -125,17 +120,6 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             return EngineHost.StartCoroutine(this, routine);
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-                routine.Stop();
-        }
-
-        public void StopAllCoroutines()
-        {
-            EngineHost.StopCoroutines(this);
         }
     }
 }

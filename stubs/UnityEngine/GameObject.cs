@@ -76,11 +76,6 @@ namespace UnityEngine
             }
         }
 
-        public bool CompareTag(string value)
-        {
-            return tag == value;
-        }
-
         public void SetActive(bool value)
         {
             if (_active == value)
@@ -203,15 +198,6 @@ namespace UnityEngine
             bool received = activeInHierarchy && EngineHost.Send(this, methodName, value);
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
-        public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
-        {
-            bool received = false;
-            foreach (var go in GetComponentsInChildren<Transform>(false).Select(t => t.gameObject).ToList())
-                received |= EngineHost.Send(go, methodName, value);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
         }
 
         /// <summary>
