@@ -89,15 +89,15 @@ public class StartTests
     }
 
     [Fact]
-    public void J4_WeChatAuthResponseSignsInWithItsCode()
+    public void J4_WeChatAuthResponseSignsInWithItsCodeAndReachesTheHall()
     {
         using (var client = Game.Started())
         {
             client.Run("call PlatformBridgeMessageHandler.OnSendAuthResp code42");
             client.Run("frames 2");
             Assert.True(Game.WaitReceived("connector.gameHandler.entry", "\"wx:code42\""));
-            client.Run("wait 0.5");
             var account = Game.Server.State.Accounts.Last();
+            Assert.True(client.WaitFor("Hall/Name: \"" + account.NickName + "\""), client.Output);
             Assert.Equal(account.Token, client.Pref("token"));
         }
     }

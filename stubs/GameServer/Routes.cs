@@ -95,7 +95,9 @@ namespace GameServer
             }
             else if (token.StartsWith("wx:", StringComparison.Ordinal) && token.Length > 3)
             {
+                // The WeChat sign-in does not read the reply's action: the hall comes as a push.
                 account = State.Wx(token.Substring(3));
+                AfterReply(() => Push(session, "OnGameActions", Acts(GotoAction("HallScene"))));
             }
             else
             {
