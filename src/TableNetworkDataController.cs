@@ -82,6 +82,11 @@ public class TableNetworkDataController
                     break;
                 }
                 var infos = users.Cast<JsonObject>().Select(x => ToGameInfo(x, GameManager.GameTable.Current.GetGameInfo(x.Get<int>("uid")) ?? new GameInfoData())).ToList();
+                // A draw belongs to one seat at a time: the seats the push leaves out hold none.
+                foreach (var seat in GameManager.GameTable.Current.GameInfo.Except(infos))
+                {
+                    seat.NextPoker = null;
+                }
                 GameManager.SendGameMessage(new GameMessage("OnUpdatePokers") { ContextData = infos, ContextData2 = declarations, IntValue = data.Get<int>("round") });
                 break;
             case "GameTable.OnAction":

@@ -104,7 +104,7 @@ public class RoundTests
     }
 
     [Fact]
-    public void J30_DrawsAndDiscardsShowAndMyDrawIsPlayedByItself()
+    public void J30_DrawsAndDiscardsShowAndMyDrawIsPlayedOnceByItself()
     {
         using (var round = new Round())
         {
@@ -120,6 +120,9 @@ public class RoundTests
             round.Push("GameTable.OnUpdatePokers", "{\"round\":2,\"users\":[{\"uid\":" + round.Owner.Uid + ",\"nextPoker\":94,\"handPokers\":" + Round.Codes(OwnerHand) + "}]}");
             Assert.True(round.Owner.WaitFor("CurrentCard/Normal/Indication: sprite War_9"), round.Owner.Output);
             Assert.Matches("Played[12]/CardUI\\(Clone\\)/Small/Indication: sprite War_4", round.Owner.Output);
+            Assert.True(round.Joiner.WaitFor("CurrentCard/Normal/Indication: sprite War_9"), round.Joiner.Output);
+            round.Joiner.Run("wait 1.5");
+            Assert.Single(Game.Received("game.gameHandler.action", round.Joiner.Uid), b => b.Contains("\"pokers\":[44]"));
         }
     }
 
