@@ -151,13 +151,15 @@ static class Commands
     }
 
     /// <summary>
-    /// The mouse goes down on the object's screen point, moves in five steps, then comes up.
+    /// The mouse goes down on the object's screen point, moves in five steps, then comes up. An
+    /// object under a scroll view drags that scroll view, as NGUI's list widgets forward their drag.
     /// </summary>
     static void Drag(GameObject go, float dx, float dy)
     {
         var camera = UICamera.mainCamera;
         var unit = camera.orthographicSize * 2 / Screen.height;
-        var offset = go.transform.position - camera.transform.position;
+        var point = go.transform.position;
+        var offset = point - camera.transform.position;
         var start = new Vector3(offset.x / unit + Screen.width / 2f, offset.y / unit + Screen.height / 2f);
         Input.SetMouse(start, true);
         EngineHost.RunFrames(2);
@@ -167,6 +169,9 @@ static class Commands
             EngineHost.RunFrames(1);
         }
         Input.SetMouse(start + new Vector3(dx, dy), false);
+        var scrollView = go.GetComponentInParent<UIScrollView>();
+        if (scrollView != null)
+            scrollView.Drag(scrollView.transform.InverseTransformPoint(point + new Vector3(dx, dy) * unit) - scrollView.transform.InverseTransformPoint(point));
         EngineHost.RunFrames(2);
     }
 

@@ -131,7 +131,7 @@ static class HallWindows
         var go = Ui.Window("CheckHistoryWindow");
         var window = go.AddComponent<UICheckHistoryWindow>();
         window.Scroll_Cdd = Ui.Add<UIScrollView>("Scroll", go);
-        window.Scroll_Cdd.gameObject.AddComponent<UIPanel>();
+        window.Scroll_Cdd.gameObject.AddComponent<UIPanel>().SetRect(0, -150, 1000, 400);
         window.ContainerCdd = Ui.Add<UIGrid>("Grid", window.Scroll_Cdd.gameObject);
         window.ContainerCdd.arrangement = UIGrid.Arrangement.Vertical;
         window.ContainerCdd.cellHeight = 60;

@@ -112,7 +112,7 @@ static class Scenes
         Ui.Button("Close", ranking.gameObject, ranking, "Hide");
         var list = Ui.Add<UIRankingPanel>("RankList", ranking.gameObject);
         list.ScrollView = Ui.Add<UIScrollView>("Scroll", list.gameObject);
-        list.ScrollView.gameObject.AddComponent<UIPanel>().SetRect(0, -300, 600, 700);
+        list.ScrollView.gameObject.AddComponent<UIPanel>().SetRect(0, -150, 600, 400);
         list.Container = Ui.Add<UIGrid>("Grid", list.ScrollView.gameObject);
         list.Container.arrangement = UIGrid.Arrangement.Vertical;
         list.Container.cellHeight = 60;

@@ -107,7 +107,7 @@ public class HallTests
     }
 
     [Fact]
-    public void J11_RecordsPageOnDragEndWithTotalAndShare()
+    public void J11_DraggingTheRecordsLoadsTheNextPageWithTotalAndShare()
     {
         using (var client = Game.InHall())
         {
@@ -121,7 +121,10 @@ public class HallTests
             var total = Regex.Match(reply, "\"totalScore\":(-?\\d+)").Groups[1].Value;
             Assert.Contains("CheckHistoryWindow(Clone)/TotalScore: \"" + total + "\"", client.Output);
 
-            client.Run("call UICheckHistoryWindow.OnDragFinished");
+            client.Run("drag Grid/Item_005 0 -300");
+            client.Run("wait 0.5");
+            Assert.DoesNotContain(Game.Received("connector.gameHandler.getRecords", account.Uid), b => b.Contains("\"skip\":10"));
+            client.Run("drag Grid/Item_005 0 300");
             Assert.True(Sent(client, account.Uid, "connector.gameHandler.getRecords", "\"skip\":10"));
             Assert.True(client.WaitFor("Grid/Item_011/RoomID"), client.Output);
             Assert.DoesNotContain("Item_012", client.Output);
@@ -142,6 +145,7 @@ public class HallTests
             Assert.True(client.WaitFor("NewsButton_01/Label: \"游戏公告\""), client.Output);
             Assert.Contains("GameNewsWindow(Clone)/Title: \"活动公告\"", client.Output);
             Assert.Contains("NewsButton_00: [on]", client.Output);
+            Assert.Contains("NewsButton_00/Mask: image", client.Output);
             Assert.Contains("News_01/Title: \"新手礼包\"", client.Output);
             Assert.DoesNotContain("Hall/NewsBadge", client.Output);
 
@@ -470,7 +474,7 @@ public class HallTests
     }
 
     [Fact]
-    public void J23_RankingFillsAndLoadsMoreOnDragEnd()
+    public void J23_RankingFillsAndDraggingItLoadsMore()
     {
         using (var client = Game.InHall())
         {
@@ -478,11 +482,14 @@ public class HallTests
             Assert.True(client.WaitFor("Grid/Row9/Name: \"测试9\""), client.Output);
             Assert.Contains("Grid/Row0/Index: \"1\"", client.Output);
             Assert.Contains("Grid/Row9/Value: \"9000\"", client.Output);
-            client.Run("call UIRankingPanel.OnDragFinished");
+            client.Run("drag Grid/Row5 0 -300");
+            client.Run("wait 0.3");
+            Assert.DoesNotContain("测试10", client.Run("show"));
+            client.Run("drag Grid/Row5 0 300");
             Assert.True(client.WaitFor("/Name: \"测试19\""), client.Output);
             Assert.DoesNotContain("测试20", client.Output);
             client.Run("frames 2");
-            client.Run("call UIRankingPanel.OnDragFinished");
+            client.Run("drag Grid/Row9 0 300");
             Assert.DoesNotContain("测试20", client.Run("show"));
         }
     }
