@@ -314,22 +314,24 @@ namespace GameServer
 
         public Account Guest(string deviceId)
         {
-            Account account;
-            if (!_byDevice.TryGetValue(deviceId, out account))
-            {
-                account = NewAccount("游客");
-                _byDevice.Add(deviceId, account);
-            }
-            return account;
+            return Known(_byDevice, deviceId, "游客");
         }
 
         public Account Wx(string code)
         {
+            return Known(_byWx, code, "微信");
+        }
+
+        /// <summary>
+        /// The account kept under that key, or a new one with that name prefix.
+        /// </summary>
+        Account Known(Dictionary<string, Account> accounts, string key, string prefix)
+        {
             Account account;
-            if (!_byWx.TryGetValue(code, out account))
+            if (!accounts.TryGetValue(key, out account))
             {
-                account = NewAccount("微信");
-                _byWx.Add(code, account);
+                account = NewAccount(prefix);
+                accounts.Add(key, account);
             }
             return account;
         }

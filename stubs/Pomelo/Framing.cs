@@ -44,45 +44,44 @@ public static class Framing
 
     public static JsonObject HandshakeReply(JsonObject body)
     {
-        var message = new JsonObject();
-        message.Add("type", Handshake);
-        message.Add("body", body ?? new JsonObject());
-        return message;
+        return Message(Handshake, null, null, body);
     }
 
     public static JsonObject RequestMessage(uint id, string route, JsonObject body)
     {
-        var message = new JsonObject();
-        message.Add("type", Request);
-        message.Add("id", id);
-        message.Add("route", route);
-        message.Add("body", body ?? new JsonObject());
-        return message;
+        return Message(Request, id, route, body);
     }
 
     public static JsonObject ResponseMessage(uint id, JsonObject body)
     {
-        var message = new JsonObject();
-        message.Add("type", Response);
-        message.Add("id", id);
-        message.Add("body", body ?? new JsonObject());
-        return message;
+        return Message(Response, id, null, body);
     }
 
     public static JsonObject NotifyMessage(string route, JsonObject body)
     {
-        var message = new JsonObject();
-        message.Add("type", Notify);
-        message.Add("route", route);
-        message.Add("body", body ?? new JsonObject());
-        return message;
+        return Message(Notify, null, route, body);
     }
 
     public static JsonObject PushMessage(string route, JsonObject body)
     {
+        return Message(Push, null, route, body);
+    }
+
+    /// <summary>
+    /// A message of that type; the id and the route are left out where null.
+    /// </summary>
+    static JsonObject Message(string type, uint? id, string route, JsonObject body)
+    {
         var message = new JsonObject();
-        message.Add("type", Push);
-        message.Add("route", route);
+        message.Add("type", type);
+        if (id != null)
+        {
+            message.Add("id", id.Value);
+        }
+        if (route != null)
+        {
+            message.Add("route", route);
+        }
         message.Add("body", body ?? new JsonObject());
         return message;
     }
