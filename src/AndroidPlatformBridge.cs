@@ -27,8 +27,9 @@ public class AndroidPlatformBridge : PlatformBridgeBase
     public override void WXSignIn()
     {
         Debug.Log("WXSignIn");
-        // The state string is always the same fixed value.
-        _bridge.Call("WXSignIn", "state123");
+        // A new unguessable state for each sign-in, so the native side can refuse a forged or
+        // replayed answer.
+        _bridge.Call("WXSignIn", Guid.NewGuid().ToString("N"));
     }
 
     public override void Share(string text, string title, string url, string mediaPath)
@@ -60,7 +61,10 @@ public class AndroidPlatformBridge : PlatformBridgeBase
 
     public override void SendEvent(string eventId, Dictionary<string, string> attributes)
     {
-        _bridge.Call("SendEvent", eventId, ToJavaHashMap(attributes));
+        using (var map = ToJavaHashMap(attributes))
+        {
+            _bridge.Call("SendEvent", eventId, map);
+        }
     }
 
     /// <summary>
@@ -103,6 +107,9 @@ public class AndroidPlatformBridge : PlatformBridgeBase
 
     public override void Pay(string payId, Dictionary<string, string> datas)
     {
-        _bridge.Call("Pay", payId, ToJavaHashMap(datas));
+        using (var map = ToJavaHashMap(datas))
+        {
+            _bridge.Call("Pay", payId, map);
+        }
     }
 }

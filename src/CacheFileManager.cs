@@ -203,9 +203,9 @@ internal static class CacheFileManager
             var bakFile = fileName + ".Bak";
             try
             {
-                if (File.Exists(rootPath))
+                if (File.Exists(fileName))
                 {
-                    File.Copy(fileName, bakFile);
+                    File.Copy(fileName, bakFile, true);
                 }
  
                 var sbw = new SimpleBinaryWriter();
@@ -495,7 +495,7 @@ internal static class CacheFileManager
         }
     }
     /// <summary>
-    /// One line per room as Title@Id. A Title containing '@' would break the split in ReadRoom.
+    /// One line per room as Title@Id; ReadRoom splits at the last '@', so a Title may hold one.
     /// </summary>
     public static void SaveRoom(IEnumerable<RoomHistoryData> datas)
     {
@@ -538,11 +538,14 @@ internal static class CacheFileManager
                 while ((line = sr.ReadLine()) != null)
                 {
                     var history = new RoomHistoryData();
-                    // Assumes every line has an '@'. A line without one throws when str[1] is
-                    // read.
-                    var str = line.Split('@');
-                    history.Title = str[0];
-                    history.Id = str[1];
+                    // The id follows the last '@'; a line without one is skipped.
+                    var at = line.LastIndexOf('@');
+                    if (at < 0)
+                    {
+                        continue;
+                    }
+                    history.Title = line.Substring(0, at);
+                    history.Id = line.Substring(at + 1);
                     datas.Add(history);
                 }
                 sr.Close();

@@ -37,7 +37,7 @@ public class Card
     public CardType Type { get; private set; }
 
     /// <summary>
-    /// Equality compares only Number and Type, never Code. GetHashCode is not overridden.
+    /// Equality compares only Number and Type, never Code; GetHashCode follows it.
     /// </summary>
     public override bool Equals(object obj)
     {
@@ -54,6 +54,11 @@ public class Card
 
         return false;
 
+    }
+
+    public override int GetHashCode()
+    {
+        return this.GetCardValueOfNumberFirst();
     }
 
     CardNumber ParseNumber(int code)

@@ -77,9 +77,12 @@ class GameCddTable : GameTableBase
             {
                 continue;
             }
-            // The player info comes from the seat list, so a uid that is not seated gives null
-            // here.
+            // The player info comes from the seat list; a uid that is not seated is skipped.
             var p = GameManager.GameTable.Current.GetPlayerInfo(uid);
+            if (p == null)
+            {
+                continue;
+            }
             p.Longitude = (double)values[0];
             p.Latitude = (double)values[1];
 
@@ -316,8 +319,12 @@ class GameCddTable : GameTableBase
             int vIdx = 0;
             pd.Score = player_values[vIdx++];
             pd.TotalScore = player_values[vIdx++];
-            // GetGameInfo returns null for a uid that is not seated.
-            GetGameInfo(pd.UID).Score = pd.TotalScore;
+            // GetGameInfo returns null for a uid that is not seated; only a seat keeps the score.
+            var gameInfo = GetGameInfo(pd.UID);
+            if (gameInfo != null)
+            {
+                gameInfo.Score = pd.TotalScore;
+            }
 
 
             if (pd.UID == result.WinnerUid)

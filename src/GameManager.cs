@@ -137,9 +137,9 @@ internal static class GameManager
             if (_gameMessageReceivers.ContainsKey(message.Key))
             {
                 var receivers = _gameMessageReceivers[message.Key];
-                // Callbacks run while the list is being enumerated, so a callback that registers
-                // or unregisters the same key throws InvalidOperationException.
-                foreach (var pair in receivers)
+                // Callbacks run over a copy of the list, so a callback may register or unregister
+                // the same key.
+                foreach (var pair in receivers.ToArray())
                 {
                     hasReceiver = true;
                     pair.Value(message);
@@ -271,9 +271,7 @@ internal class GameMessage
     public GameMessage(string key)
     {
         Key = key;
-        // new DateTime() is DateTime.MinValue, not the current time, so CreateTime carries no
-        // timestamp.
-        CreateTime = new DateTime();
+        CreateTime = DateTime.Now;
     }
 
     public string Key { get; private set; }

@@ -25,7 +25,7 @@ internal class GameNetworkController
     private GameNetworkEventDispatcher _dispatcher = new GameNetworkEventDispatcher();
 
     /// <summary>
-    /// Records which routes each owner registered. It is only emptied by UnregisterAllEvents.
+    /// Records which routes each owner registered, until that owner or all are unregistered.
     /// </summary>
     private Dictionary<object, HashSet<string>> _dispatchers = new Dictionary<object, HashSet<string>>();
 
@@ -72,9 +72,9 @@ internal class GameNetworkController
         {
             if (_currentClient != null)
             {
+                _currentClient.NetWorkStateChangedEvent -= _currentClient_NetworkStateChangedEvent;
                 _currentClient.disconnect();
                 _currentClient.Dispose();
-                _currentClient.NetWorkStateChangedEvent -= _currentClient_NetworkStateChangedEvent;
                 _currentClient.clearOnEvents();
             }
             // The state resets on every swap, including to null, so Connect will try again.
@@ -361,7 +361,16 @@ internal class GameNetworkController
     /// <param name="sender"></param>
     public void UnregisterEvents(object sender)
     {
-        _events.Clear();
+        HashSet<string> routes;
+        if (_dispatchers.TryGetValue(sender, out routes))
+        {
+            // Only the sender's own callbacks go; other owners keep theirs on the same routes.
+            foreach (var route in routes)
+            {
+                _events[route].RemoveWhere(callback => callback.Target == sender);
+            }
+            _dispatchers.Remove(sender);
+        }
     }
 
     /// <summary>

@@ -160,10 +160,12 @@ internal class NetworkRequest
 
     private void SendEvent(bool timeOut)
     {
-        if (_sentEvent == false)
+        // Only the first of a time-out and a late reply is reported.
+        if (_sentEvent)
         {
-            _sentEvent = true;
+            return;
         }
+        _sentEvent = true;
 
         // Elapsed milliseconds since construction, e.g. sent at 0 and answered at 250 ms gives
         // 250.

@@ -197,7 +197,7 @@ public class SimpleBinaryReader {
         int length = _size - _index;
         var bytes = new byte[length];
         System.Buffer.BlockCopy(_data, _index, bytes, 0, length);
-        _index = _size + 1;
+        _index = _size;
         return bytes;
     }
 
@@ -491,9 +491,9 @@ public class SimpleBinaryReader {
     private object ReadValue(Type type) {
         object obj = null;
         try {
-            if (!type.IsValueType && type != typeof(string)) {
+            if (!type.IsValueType && type != typeof(string) && !type.IsArray) {
                 // This needs a public parameterless constructor; otherwise the exception is caught
-                // and null is returned.
+                // and null is returned. An array is created below, once its length is read.
                 obj = Activator.CreateInstance(type);
             }
             if (_index + 1 <= _size) {

@@ -35,8 +35,8 @@ public class TimeLocker
         get
         {
             // Lock 10s and pause for 3s: expiry moves to 13s after start. A pause still in
-            // progress is only added on Resume.
-            return _expiredTime + _pausedTime;
+            // progress counts up to now.
+            return _expiredTime + _pausedTime + (IsRunning ? TimeSpan.Zero : DateTime.Now - _pauseTime);
         }
         private set
         {

@@ -65,10 +65,14 @@ public static class Utility
                     {
                         yield return 1;
                     }
-                    if (www.texture != null)
+                    // Each read of www.texture makes a new texture, so it is read once; the request
+                    // is then released.
+                    var tex = www.texture;
+                    www.Dispose();
+                    if (tex != null)
                     {
-                        _texture2DCache.Add(data.Key, www.texture);
-                        data.Value.mainTexture = www.texture;
+                        _texture2DCache.Add(data.Key, tex);
+                        data.Value.mainTexture = tex;
                         _setTexture2DWorkingQueue.Dequeue();
                         continue;
                     }
@@ -83,10 +87,14 @@ public static class Utility
                     {
                         yield return 1;
                     }
-                    if (www.texture != null)
+                    // Each read of www.texture makes a new texture, so it is read once; the request
+                    // is then released.
+                    var tex = www.texture;
+                    www.Dispose();
+                    if (tex != null)
                     {
-                        _texture2DCache.Add(data.Key, www.texture);
-                        data.Value.mainTexture = www.texture;
+                        _texture2DCache.Add(data.Key, tex);
+                        data.Value.mainTexture = tex;
                         _setTexture2DWorkingQueue.Dequeue();
                         continue;
                     }
@@ -270,7 +278,7 @@ public static class Utility
         var jArr = jObj.GetArray("strData");
         if (jArr != null)
         {
-            var jVal = jArr.FirstOrDefault((p) => { return ((JsonObject)p).Get<int>("hash") == code; }) as JsonObject;
+            var jVal = jArr.FirstOrDefault((p) => { return (uint)((JsonObject)p).Get<long>("hash") == code; }) as JsonObject;
             if (jVal != null)
             {
                 return jVal.Get<string>("value");
@@ -285,7 +293,7 @@ public static class Utility
         var jArr = jObj.GetArray("intData");
         if (jArr != null)
         {
-            var jVal = jArr.FirstOrDefault((p) => { return ((JsonObject)p).Get<int>("hash") == code; }) as JsonObject;
+            var jVal = jArr.FirstOrDefault((p) => { return (uint)((JsonObject)p).Get<long>("hash") == code; }) as JsonObject;
             if (jVal != null)
             {
                 return jVal.Get<int>("value");
@@ -302,7 +310,7 @@ public static class Utility
         var jArr = jObj.GetArray("doubleData");
         if (jArr != null)
         {
-            var jVal = jArr.FirstOrDefault((p) => { return ((JsonObject)p).Get<int>("hash") == code; }) as JsonObject;
+            var jVal = jArr.FirstOrDefault((p) => { return (uint)((JsonObject)p).Get<long>("hash") == code; }) as JsonObject;
             if (jVal != null)
             {
                 return jVal.Get<double>("value");

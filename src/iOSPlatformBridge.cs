@@ -62,7 +62,8 @@ public class iOSPlatformBridge : PlatformBridgeBase
 
     public override void WXSignIn()
     {
-        _WXSignIn("state123");
+        // A new unguessable state for each sign-in, as on Android.
+        _WXSignIn(Guid.NewGuid().ToString("N"));
     }
 
     public override void Share(string text, string title, string url, string mediaPath)
@@ -117,9 +118,12 @@ public class iOSPlatformBridge : PlatformBridgeBase
 
             entries.AppendFormat("\"{0}\":\"{1}\",", item.Key, item.Value);
         }
-        // Turns the last comma into the closing brace. With an empty dictionary it replaces the
-        // opening brace, giving "}".
-        entries[entries.Length - 1] = '}';
+        // Drops the last comma, if any, before the closing brace; an empty dictionary gives "{}".
+        if (dict.Count > 0)
+        {
+            entries.Length--;
+        }
+        entries.Append('}');
         return entries.ToString();
     }
 

@@ -197,23 +197,31 @@ public class RoundTests
     }
 
     /// <summary>
-    /// A finished push: the owner wins self-drawn with seven melds; end adds the final block.
+    /// A finished push: the owner wins self-drawn with seven melds; end adds the final block; a
+    /// player who left the table may be listed too.
     /// </summary>
-    static string Finished(Round round, bool end)
+    static string Finished(Round round, bool end, int left = 0)
     {
         var melds = "4,3,3,11,12,13, 2,3,3,21,71,101, 1,0,3,31,41,51, 1,0,3,62,72,82, 1,0,3,65,76,85, 3,0,3,103,105,108, 0,0,2,92,95";
         return "{\"type\":\"finished\",\"id\":\"" + round.TableId + "\",\"values\":[" + round.Owner.Uid + "," + round.Owner.Uid + "," + (end ? 1 : 0) + "],"
             + "\"players\":[{\"uid\":" + round.Owner.Uid + ",\"values\":[6,6,6,3,95," + round.Owner.Uid + "," + melds + (end ? ",6,1,0,0" : "") + "],\"datas\":[\"自摸+1\"]},"
-            + "{\"uid\":" + round.Joiner.Uid + ",\"values\":[-6,-6" + (end ? ",0,0,1,0" : "") + "]}]}";
+            + "{\"uid\":" + round.Joiner.Uid + ",\"values\":[-6,-6" + (end ? ",0,0,1,0" : "") + "]}"
+            + (left != 0 ? ",{\"uid\":" + left + ",\"values\":[0,0]}" : "") + "]}";
     }
 
     [Fact]
     public void J34_RoundResultWindowShowsWinnerMeldsDetailsAndScores()
     {
         using (var round = new Round())
+        using (var left = Game.Joiner(round.Owner))
         {
+            Assert.True(round.Owner.WaitFor("UID:" + left.Uid), round.Owner.Output);
+            left.Run("click Return");
+            left.Run("wait 0.5");
+            left.Run("click Btn0");
+            Assert.True(left.WaitFor("scene HallScene"), left.Output);
             round.Dealt();
-            round.Push("GameTable.OnAction", Finished(round, false));
+            round.Push("GameTable.OnAction", Finished(round, false, left.Uid));
             Assert.True(round.Owner.WaitFor("window ResultUI", 15), round.Owner.Output);
             var show = round.Owner.Run("show");
             Assert.Contains("ResultUI(Clone)/Win: \"胜利\"", show);

@@ -18,6 +18,7 @@ public class RuleTests
         Assert.Equal(CardNumber.Three, card.Number);
         Assert.Equal(CardType.Big, card.Type);
         Assert.Equal("小10", new Card(104).ToString());
+        Assert.Single(new HashSet<Card> { new Card(35), new Card(36) });
         Assert.ThrowsAny<Exception>(() => new Card(39));
         Assert.ThrowsAny<Exception>(() => new Card(111));
     }

@@ -192,6 +192,9 @@ public class SocialTests
         using (var joiner = Game.Joiner(owner))
         {
             SeatOf(owner, joiner.Uid);
+            // A location for a uid with no seat at this table is passed over.
+            Game.Server.HandleInput("GameTable.OnAction {\"tableId\":\"" + Game.TableOf(owner).Id
+                + "\",\"type\":\"location\",\"players\":[{\"uid\":1,\"doubles\":[104.06,30.67]}]}");
             owner.Run("click Location");
             Assert.True(owner.WaitFor("LocationUI(Clone)/Unknown: \"无法获取距离\""), owner.Output);
             Assert.Contains("Unlocated2: sprite Location_Off", owner.Output);

@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         static readonly HttpClient s_http = new HttpClient { Timeout = TimeSpan.FromSeconds(60) };
 
@@ -73,6 +73,14 @@ namespace UnityEngine
         public override bool keepWaiting
         {
             get { return !_done; }
+        }
+
+        /// <summary>
+        /// Lets go of the downloaded data; a texture already taken stays.
+        /// </summary>
+        public void Dispose()
+        {
+            _bytes = new byte[0];
         }
 
         public static string UnEscapeURL(string s)
