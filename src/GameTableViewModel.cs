@@ -240,7 +240,7 @@ public class GameTableViewModel : UINetworkViewModelBase {
 		}
 		_readyButton.SetActive(! PokerTable.Me.HasReady);
 		// The invite button is hidden once no seat has UID 0.
-		if (!PokerTable.PlayerBaseData.Any(p=>p.UID==0))
+		if (playerBaseDatas != null && !playerBaseDatas.Any(p=>p.UID==0))
 		{
 			_invitationButton.SetActive(false);
 		}

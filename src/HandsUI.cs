@@ -82,13 +82,14 @@ public class HandsUI : MonoBehaviour
 	{
 		foreach (var card in cards)
 		{
+			// Any selection over the card is dropped while it still holds the card, so no drag
+			// keeps a destroyed card.
+			DeselectIfCardWithin(card);
 			foreach (var cardsUI in _cardsUIs)
 			{
-				// Each card is removed from the first group holding it only, and any selection
-				// over it is dropped so no drag keeps a destroyed card.
+				// Each card is removed from the first group holding it only.
 				if (cardsUI.Remove(card))
 				{
-					DeselectIfCardWithin(card);
 					break;
 				}
 			}

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 using DG.Tweening;
 
 public class UIGameEffect_Rocket : UIGameEffectBase {
@@ -20,7 +21,18 @@ public class UIGameEffect_Rocket : UIGameEffectBase {
                 // This explosion shows only after the rocket lands.
                 Explosion.gameObject.SetActive(true);
                 Rocket.gameObject.SetActive(false);
+                StartCoroutine(CheckAlive());
             });
         });
 	}
+
+    IEnumerator CheckAlive()
+    {
+        // As the bomb does, the effect is destroyed once the explosion particles finish.
+        while (Explosion.IsAlive())
+        {
+            yield return new WaitForSeconds(1);
+        }
+        Destroy(gameObject);
+    }
 }

@@ -51,6 +51,8 @@ public class UIGameToastController : MonoBehaviour
     public void OnDisable()
     {
         _toastControllers.Remove(this);
+        // Disabling stops the popup coroutine, so the next toast starts a new one.
+        _isTweening = false;
     }
 
     public void OnEnable()

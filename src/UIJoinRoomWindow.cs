@@ -127,6 +127,11 @@ public class UIJoinRoomWindow : MonoBehaviour
 	        Code[_current].text = value;
 	        _current++;
 	    }
+	    else
+	    {
+	        // All slots are filled and the code is already sent; a further digit is ignored.
+	        return;
+	    }
 
 	    // Filling the last slot submits at once; the code is the slot texts joined in order.
 	    if (_current >= Code.Length)
@@ -210,8 +215,9 @@ public class UIJoinRoomWindow : MonoBehaviour
 		if (!string.IsNullOrEmpty(msg.TargetKey))
 		{
 			char[] temp = msg.TargetKey.ToCharArray();
-		    // Each character goes through InputCode like a key press, so a full-length code
-		    // submits itself.
+		    // Digits typed before are cleared; each character then goes through InputCode like a
+		    // key press, so a full-length code submits itself.
+		    ClearCode();
 		    foreach (var t in temp)
 		    {
 		        InputCode(t.ToString());

@@ -105,7 +105,7 @@ public class UINewsWindow : MonoBehaviour
 	
 		// The table lays itself out again on its next update, not straight away.
 		NewsContainer.repositionNow = true;
-		S_btn.ResetPosition();
+		S_news.ResetPosition();
 	}
 	
 	private void TryClear ()

@@ -56,7 +56,7 @@ public class UIPaymentMethodButton : MonoBehaviour
         if (_onClickAction != null) _onClickAction();
 
         // target must have SetMask and HideWindow methods. The window is hidden only on an OK
-        // reply, so after a failure the mask stays on.
+        // reply; after a failure the mask goes off again.
         _target.SendMessage("SetMask", true);
         GameManager.Network.Request("connector.payHandler.getPayInfo").
             Add("payId", _payID).
@@ -66,6 +66,10 @@ public class UIPaymentMethodButton : MonoBehaviour
                 {
                     _target.SendMessage("HideWindow");
                     UIWindowController.CreateWindow("PaymentWindow", UIWindowState.Show, data);
+                }
+                else
+                {
+                    _target.SendMessage("SetMask", false);
                 }
             });
     }

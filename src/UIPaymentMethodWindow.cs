@@ -52,12 +52,9 @@ public class UIPaymentMethodWindow : MonoBehaviour
         button.SetButton(id, gameObject, null);
     }
 
-    /// <summary>
-    /// value is ignored here; the mask is always switched on.
-    /// </summary>
     public void SetMask(bool value)
     {
-        Mask.gameObject.SetActive(true);
+        Mask.gameObject.SetActive(value);
     }
     #endregion
 }

@@ -291,7 +291,7 @@ public class UIPokersController : MonoBehaviour
 	
 	void SortPokerByValue()
 	{
-		var allCard =_handPokersView.Select(p=>p.Data).ToList();
+		var allCard = Rule.OrderCards(_handPokersView.Select(p=>p.Data).ToList());
 
 		
 		if (_handPokersView !=null)

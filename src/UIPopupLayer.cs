@@ -139,8 +139,8 @@ public class UIPopupLayer : MonoBehaviour
                 _alphaTweener = null;
             });
 
-            // HideToOffset is used as an absolute local position, not added to the start position.
-            _offsetTweener = Panel.transform.DOLocalMove(HideToOffset, 0.3f, false).OnComplete(() =>
+            // Slides to the start position plus HideToOffset, as Show adds ShowFromOffset.
+            _offsetTweener = Panel.transform.DOLocalMove(_startLocalPosition + HideToOffset, 0.3f, false).OnComplete(() =>
             {
                 _offsetTweener = null;
                 SendMessage("OnPopupHiden", data, SendMessageOptions.DontRequireReceiver);

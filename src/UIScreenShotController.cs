@@ -86,6 +86,10 @@ public class UIScreenShotController : MonoBehaviour
         string path = Path.Combine(RootPath + Path.AltDirectorySeparatorChar, _name + ".jpg");
         Debug.Log(path);
         File.WriteAllBytes(path, bytes); //[!debug]将文件写入本地目录
+        // The shot is on disk, so its textures are let go.
+        RenderTexture.active = null;
+        Destroy(rt);
+        Destroy(tex);
         return path;
     }
 

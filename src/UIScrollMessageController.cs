@@ -50,6 +50,8 @@ public class UIScrollMessageController : MonoBehaviour
 	public void OnDisable()
 	{
 		_controllers.Remove(this);
+		// Disabling stops the showing coroutine; the message is still queued and shows again.
+		_isShowing = false;
 	}
 
 	public void OnEnable()
@@ -165,7 +167,8 @@ public class UIScrollMessageController : MonoBehaviour
 		}
 		else
 		{
-			_broadcast.Add(data);
+			// Each controller counts the showings of its own copy.
+			_broadcast.Add(new GameBroadcastData { Text = data.Text, Type = data.Type, Speed = data.Speed, Times = data.Times });
 		}
 	}
 }

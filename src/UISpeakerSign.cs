@@ -20,9 +20,8 @@ public class UISpeakerSign : MonoBehaviour {
     {
 	    if (_duration > 0)
         {
-            // Counts down by the fixed step rather than the frame time, so the real time shown
-            // depends on the frame rate.
-            _duration -= Time.fixedDeltaTime;
+            // Counts down by the frame time, so the sign hides when the clip ends.
+            _duration -= Time.deltaTime;
 
         }
         else

@@ -65,10 +65,14 @@ public abstract class UIViewModelBase : MonoBehaviour
     protected virtual void OnDisable()
     {
         string name = GetType().Name;
-        _gameCores.Remove(name);
-        // Disabling clears Current; the next read picks the registered instance that was enabled
-        // most recently.
-        UIViewModelBase.Current = null;
+        // Only the registered instance unregisters, so a refused second instance leaves the first.
+        if (GetGameCore(name) == this)
+        {
+            _gameCores.Remove(name);
+            // Disabling clears Current; the next read picks the registered instance that was
+            // enabled most recently.
+            UIViewModelBase.Current = null;
+        }
     }
 
     protected virtual void Update()

@@ -156,6 +156,7 @@ public class UIWindow : MonoBehaviour
     private DG.Tweening.Tweener _offsetTweener;
     private DG.Tweening.Tweener _alphaTweener;
     private DG.Tweening.Tweener _scaleTweener;
+    private Vector3 _scaleBeforeHide;
 
 
 
@@ -227,12 +228,9 @@ public class UIWindow : MonoBehaviour
 
         if (WindowPanel != null)
         {
-            if (_offsetTweener != null)
-            {
-                _offsetTweener.Pause();
-                _offsetTweener.Kill(false);
-                _offsetTweener = null;
-            }
+            // A show still running stops here, so its tweens and ShowFinished don't follow the
+            // hide.
+            StopTweeners();
 
             // The hide tweens run for half of Duration, so 0.5 gives 0.25 s.
             if (HideToOffset != Vector3.zero)
@@ -243,6 +241,7 @@ public class UIWindow : MonoBehaviour
 
             if (HideToScale != Vector3.one)
             {
+                _scaleBeforeHide = WindowPanel.gameObject.transform.localScale;
                 _scaleTweener = WindowPanel.gameObject.transform.DOScale(HideToScale, Duration * 0.5f);
             }
 
@@ -276,6 +275,12 @@ public class UIWindow : MonoBehaviour
                 {
                     p.depth -= BaseDepth;
                 }
+            }
+            // The hide offset and scale are undone, so the next show starts from the same place.
+            WindowPanel.gameObject.transform.localPosition += HideToOffset;
+            if (HideToScale != Vector3.one)
+            {
+                WindowPanel.gameObject.transform.localScale = _scaleBeforeHide;
             }
             gameObject.SetActive(false);
         }

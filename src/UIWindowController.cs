@@ -63,9 +63,9 @@ public class UIWindowController : MonoBehaviour
                 }
                 if (createdWindow != null)
                 {
-                    // Data is set and the window shown only if the object was inactive; an already
-                    // active one is left unchanged.
-                    if (!createdWindow.activeSelf)
+                    // Data is set and the window shown for a new copy, or for a template used in
+                    // place while it is inactive; an active template in place is left unchanged.
+                    if (!createdWindow.activeSelf || windowTemplate == null || windowTemplate.Clone)
                     {
                         createdWindow.SetActive(true);
                         SetWindowData(msg, createdWindow);

@@ -111,6 +111,8 @@ public class UIGotyeOperation : MonoBehaviour
 
 	private void OnEnable()
 	{
+		// The room may have been left while disabled, when its exit message was not received.
+		TalkButton.SetActive(UIGotyeLitsener.CurrentRoom != null);
 		GameManager.RegisterGameMessage(this, "OnJoinRoom", OnJoinRoom);
 		GameManager.RegisterGameMessage(this, "OnExitRoom", OnExitRoom);
 		GameManager.RegisterGameMessage(this, "OnTalkStop", OnTalkStop);

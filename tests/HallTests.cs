@@ -253,10 +253,16 @@ public class HallTests
         {
             var account = Game.Server.State.Accounts.Last();
             Prefs("parentId", "2000");
+            Prefs("ActivatePayment", "pay://ids=alipay&card");
             client.Run("wait 0.3");
             client.Run("click AddMoney");
             Assert.True(client.WaitFor("/Icon: sprite Hall_03-1"), client.Output);
             Assert.Contains("/Icon: sprite Hall_02-1", client.Output);
+            // The server knows no "card" payment: the mask that the click put on goes off again.
+            client.Run("click UIRoot/Windows/PaymentMethodWindow(Clone)/Buttons/Button(Clone)#1");
+            Assert.True(Sent(client, account.Uid, "connector.payHandler.getPayInfo", "card"));
+            client.Run("wait 0.3");
+            Assert.DoesNotContain("PaymentMethodWindow(Clone)/Mask", client.Run("show"));
             client.Run("click UIRoot/Windows/PaymentMethodWindow(Clone)/Buttons/Button(Clone)");
             Assert.True(client.WaitFor("PaymentWindow(Clone)/Tips: \"支付宝充值"), client.Output);
             Assert.Contains("Buttons/button0006: [on]", client.Output);

@@ -59,6 +59,7 @@ public class TableTests
 
             joiner.Run("click JoinRoom");
             Assert.True(joiner.WaitFor("Room0/RoomId: \"房号：" + id + "\""), joiner.Output);
+            joiner.Run("click Key1");
             joiner.Run("click Room0");
             Assert.True(joiner.WaitFor("Seat0/Info/Name"), joiner.Output);
         }
