@@ -25,14 +25,21 @@ public class UIInputParentIdWindow : MonoBehaviour
 
     public void Submit()
     {
-        // Empty input sends nothing; the window closes only after the server responds.
+        // Empty input sends nothing; the window closes only after the server accepts the ID.
         if (!string.IsNullOrEmpty(InputCode.value))
         {
             GameManager.Network.Request("connector.gameHandler.bindParentId")
                 .Add("id", InputCode.value)
                 .OnResponse((response, data) =>
                 {
-                    UIWindowController.SetWindowState("InputParentIdWindow", UIWindowState.Hide);
+                    if (data.IsOK())
+                    {
+                        UIWindowController.SetWindowState("InputParentIdWindow", UIWindowState.Hide);
+                    }
+                    else
+                    {
+                        UIGameToastController.AddToast(new GameToastData("邀请人ID无效，请重新输入！"));
+                    }
                 });
         }
     }

@@ -29,11 +29,10 @@ public class UISetParticleSystemRenderQueue : MonoBehaviour
         }
         if (render != null && render.sharedMaterial != null)
         {
-            // Copy the shared material so the queue change stays on this renderer and does not
-            // alter the material other renderers share.
-            var mat = new Material(render.sharedMaterial);
-            mat.renderQueue = renderQueue;
-            render.material = mat;
+            // The renderer's own material is a copy of the shared one, made on first use and reused
+            // after, so the queue change stays on this renderer and does not alter the material
+            // other renderers share.
+            render.material.renderQueue = renderQueue;
             render.sortingOrder = SortingOrder;
         }
         if (IncludingSubs)
@@ -46,9 +45,7 @@ public class UISetParticleSystemRenderQueue : MonoBehaviour
                 render = ps.GetComponent<Renderer>();
                 if (render != null && render.sharedMaterial != null)
                 {
-                    var mat = new Material(render.sharedMaterial);
-                    mat.renderQueue = renderQueue;
-                    render.material = mat;
+                    render.material.renderQueue = renderQueue;
                     render.sortingOrder = SortingOrder;
                 }
             }

@@ -97,11 +97,16 @@ public class UIGotyeOperation : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Leaving the table UI leaves the chat room; the button then hides via OnExitRoom.
+	/// Leaving the table UI stops a recording in progress and leaves the chat room; the button then
+	/// hides via OnExitRoom.
 	/// </summary>
 	void OnDisable()
 	{
 		GameManager.UnregisterGameMessage(this);
+		if (RecordingSign.activeSelf)
+		{
+			TalkingStop();
+		}
 		if (UIGotyeLitsener.CurrentRoom != null)
 		{
 			var code = GotyeAPI.GetInstance().LeaveRoom(UIGotyeLitsener.CurrentRoom);

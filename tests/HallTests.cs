@@ -309,8 +309,8 @@ public class HallTests
             client.Run("input InputParentIdWindow(Clone)/Input 99999");
             client.Run("click InputParentIdWindow(Clone)/OK");
             Assert.True(Sent(client, account.Uid, "connector.gameHandler.bindParentId", "99999"));
-            client.Run("wait 0.5");
-            Assert.DoesNotContain("window InputParentIdWindow", client.Run("show"));
+            Assert.True(client.WaitFor("Toast(Clone)/Content: \"邀请人ID无效，请重新输入！\""), client.Output);
+            Assert.Contains("window InputParentIdWindow", client.Run("show"));
             Assert.Equal(0, account.ParentId);
             client.Run("quit");
             Assert.Equal("none", client.Pref("parentId"));
