@@ -218,12 +218,6 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public Material(Material source)
-        {
-            if (source != null)
-                renderQueue = source.renderQueue;
-        }
-
         public int renderQueue { get; set; }
 
         public Texture mainTexture { get; set; }
