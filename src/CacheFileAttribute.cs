@@ -7,7 +7,7 @@ using System;
 public class CacheFileAttribute : Attribute
 {
 	public bool IsCaching = false;
-	public int Verion = 1;
+	public int Version = 1;
 	public string Url;
 	public string Path;
 }

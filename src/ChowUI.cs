@@ -78,10 +78,10 @@ public class ChowUI : MonoBehaviour
     {
         _selectedCardsUIInFollowView1 = null;
         _followView1.SetActive(false);
-        ClearFollows2();
+        ClearFollow2();
     }
 
-    private void ClearFollows2()
+    private void ClearFollow2()
     {
         _selectedCardsUIInFollowView2 = null;
         _followView2.SetActive(false);
@@ -235,7 +235,7 @@ public class ChowUI : MonoBehaviour
 
     private void SelectCardsUIOfFollow1(CardsUI selected)
     {
-        ClearFollows2();
+        ClearFollow2();
         IndicateSelectedCardsUI(selected, ref _selectedCardsUIInFollowView1);
 
         PlaySoundOfClick();

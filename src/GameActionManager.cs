@@ -93,22 +93,22 @@ internal static class GameActionManager
             var values = keyValue[1].Split('&');
             foreach (var value in values)
             {
-                var uesValue = WWW.UnEscapeURL(value);
+                var unescapedValue = WWW.UnEscapeURL(value);
                 
                 double d;
                 // A numeric value is stored under every type it parses as: "3" is added as double,
                 // int and string, so handlers can read it with any of them.
-                if (double.TryParse(uesValue, out d))
+                if (double.TryParse(unescapedValue, out d))
                 {
                     dict.AddValueFromValue(Utility.GetStringHash(key), d);
                 }
                     
                 int i;
-                if (int.TryParse(uesValue, out i))
+                if (int.TryParse(unescapedValue, out i))
                 {
                     dict.AddValueFromValue(Utility.GetStringHash(key), i);
                 }
-                dict.AddValueFromValue(Utility.GetStringHash(key), uesValue);
+                dict.AddValueFromValue(Utility.GetStringHash(key), unescapedValue);
             }
         }
             

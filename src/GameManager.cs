@@ -127,7 +127,7 @@ internal static class GameManager
     
     /// <summary>
     /// Returns true when at least one receiver handled the message; a ForceReceiver message with
-    /// none is parked until UpdateWatingMessages delivers it.
+    /// none is parked until UpdateWaitingMessages delivers it.
     /// </summary>
     internal static bool SendGameMessage(GameMessage message)
     {
@@ -164,7 +164,7 @@ internal static class GameManager
     /// Call this regularly; each delivered message is removed, and i-- keeps the index right after
     /// RemoveAt.
     /// </summary>
-    internal static void UpdateWatingMessages()
+    internal static void UpdateWaitingMessages()
     {
         for (int i = 0; i < _waitingMessages.Count; i++)
         {
@@ -258,7 +258,7 @@ internal static class GameManager
 
     public static List<int> Birds { get; private set; }
     public static int BindId { get; internal set; }
-    public static int NewsVerson { get; internal set; }
+    public static int NewsVersion { get; internal set; }
 
     internal static void SetBirds(List<int> pBirds)
     {

@@ -72,18 +72,18 @@ public class GameTableViewModel : UINetworkViewModelBase {
 	public FieldResultUI _resultUI; // 结算UI
 	public UILabel _version;
 	public UILabel _type;
-	float _timeRemainning;
+	float _timeRemaining;
 	/// <summary>
 	/// Setting the same value again is ignored. The label rounds up and never goes below zero: 2.3
 	/// shows "3", and -0.5 shows "0".
 	/// </summary>
-	float TimeRemainning {
-		get { return _timeRemainning; }
+	float TimeRemaining {
+		get { return _timeRemaining; }
 		set {
-			if (_timeRemainning == value)
+			if (_timeRemaining == value)
 				return;
-			_timeRemainning = value;
-			_countDownTimerLabel.text = _timeRemainning > 0 ? Mathf.CeilToInt(_timeRemainning).ToString() : "0";
+			_timeRemaining = value;
+			_countDownTimerLabel.text = _timeRemaining > 0 ? Mathf.CeilToInt(_timeRemaining).ToString() : "0";
 		}
 	}
 	#region 基本方法
@@ -119,7 +119,7 @@ public class GameTableViewModel : UINetworkViewModelBase {
 			Debug.Log("EnterRoom:"+ api.EnterRoom(room));
 		}
 
-		UpdateTimeRemainning();
+		UpdateTimeRemaining();
 	}
 
 	protected override void OnEnable() {
@@ -314,19 +314,19 @@ public class GameTableViewModel : UINetworkViewModelBase {
 	}
 
 	// 显示当前运行UID
-	private void ShowIndication(float timeRemainning, int uid) {
-		ShowCountdownTimer(timeRemainning);
+	private void ShowIndication(float timeRemaining, int uid) {
+		ShowCountdownTimer(timeRemaining);
 		foreach (var user in _users) {
 			user.IsHighlighting = (user.BaseInfo.UID == uid);
 		}
 	}
 
 	// 显示胡等待动作
-	private void ShowIndicationForWaiting(float timeRemainning) {
+	private void ShowIndicationForWaiting(float timeRemaining) {
 		// Highlights every other player, then removes the highlight from the last discarder. If
 		// someone holds a drawn card, all stay highlighted. This needs some player with a
 		// last-played card, or First throws.
-		ShowCountdownTimer(timeRemainning);
+		ShowCountdownTimer(timeRemaining);
 		foreach (var user in _users) {
 			user.IsHighlighting = (user.BaseInfo.UID != PokerTable.Me.UID);
 		}
@@ -334,12 +334,12 @@ public class GameTableViewModel : UINetworkViewModelBase {
 		{
 			return;
 		}
-		var lastDiacrder = PokerTable.GameInfo.First(x => x.LastPokers.Count > 0).UID;
-		_users[GetIndexOfPlayer(lastDiacrder)].IsHighlighting = false;
+		var lastDiscarderUid = PokerTable.GameInfo.First(x => x.LastPokers.Count > 0).UID;
+		_users[GetIndexOfPlayer(lastDiscarderUid)].IsHighlighting = false;
 	}
 
-	private void ShowCountdownTimer(float timeRemainning) {
-		TimeRemainning = timeRemainning;
+	private void ShowCountdownTimer(float timeRemaining) {
+		TimeRemaining = timeRemaining;
 		_countdownTimer.SetActive(true);
 	}
 
@@ -350,10 +350,10 @@ public class GameTableViewModel : UINetworkViewModelBase {
 		}
 	}
 
-	private void UpdateTimeRemainning() {
+	private void UpdateTimeRemaining() {
 		// The countdown stops once it drops below zero. The setter then leaves the label at "0".
-		if (TimeRemainning < 0) return;
-		TimeRemainning -= Time.deltaTime;
+		if (TimeRemaining < 0) return;
+		TimeRemaining -= Time.deltaTime;
 	}
 
 	private void InitCurrentCard() {
@@ -822,9 +822,9 @@ public class GameTableViewModel : UINetworkViewModelBase {
 		
 	void ShowEffect(int uid, string effectName){
 
-		var effectPostion = _effectAnchors [GetIndexOfPlayer (uid)].position;
+		var effectPosition = _effectAnchors [GetIndexOfPlayer (uid)].position;
 		// The effect is created elsewhere from this message at the player's effect anchor.
-		GameManager.SendGameMessage(new GameMessage("CreateEffect") { Message = effectName, ContextData = effectPostion });
+		GameManager.SendGameMessage(new GameMessage("CreateEffect") { Message = effectName, ContextData = effectPosition });
 	}
 
 	void PlaySoundOfMeld(int uid, PlayCards meld) {

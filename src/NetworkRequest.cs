@@ -169,7 +169,7 @@ internal class NetworkRequest
 
         // Elapsed milliseconds since construction, e.g. sent at 0 and answered at 250 ms gives
         // 250.
-        var coast = (int)(DateTime.Now - BeginTime).TotalMilliseconds;
+        var cost = (int)(DateTime.Now - BeginTime).TotalMilliseconds;
 
         Dictionary<string, string> dict = new Dictionary<string, string>();
         dict.Add("Route", this.Route);
@@ -182,12 +182,12 @@ internal class NetworkRequest
         // TimeOut=True.
         if (timeOut)
         {
-            PlatformManager.Current.SendEvent("OnTimeOut", dict, coast);
+            PlatformManager.Current.SendEvent("OnTimeOut", dict, cost);
         }
 
         // Added after the OnTimeOut event, so only OnRequest carries the TimeOut key.
         dict.Add("TimeOut", timeOut.ToString());
-        PlatformManager.Current.SendEvent("OnRequest", dict, coast);
+        PlatformManager.Current.SendEvent("OnRequest", dict, cost);
     }
 
     /// <summary>

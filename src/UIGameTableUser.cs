@@ -364,7 +364,7 @@ public class UIGameTableUser : MonoBehaviour {
 			// Setting the same value only refreshes the label; a new value starts a tween from the
 			// number now shown.
 			if (_scoreValue == value) {
-				ScoreLabel.text = Utility.ConverToSafeNumber(_scoreValue);
+				ScoreLabel.text = Utility.ConvertToSafeNumber(_scoreValue);
 				return;
 			}
 			_scoreValue = value;
@@ -388,7 +388,7 @@ public class UIGameTableUser : MonoBehaviour {
 		}
 		set {
 			_tweenValue = value;
-			ScoreLabel.text = Utility.ConverToSafeNumber(_tweenValue);
+			ScoreLabel.text = Utility.ConvertToSafeNumber(_tweenValue);
 		}
 	}
 

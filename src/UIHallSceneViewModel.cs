@@ -71,7 +71,7 @@ public class UIHallSceneViewModel : UINetworkViewModelBase
 		int lastVer = PlayerPrefs.GetInt("NewsVerson", 0);
 		// The news badge shows while the last-seen version is below the current one; OnClickNews
 		// stores the current version to hide it.
-		New.SetActive(lastVer < GameManager.NewsVerson);
+		New.SetActive(lastVer < GameManager.NewsVersion);
 	}
 
 	private void SetCreateRoomButtonView()
@@ -246,7 +246,7 @@ public class UIHallSceneViewModel : UINetworkViewModelBase
 
 	public void OnClickNews()
 	{
-		PlayerPrefs.SetInt("NewsVerson", GameManager.NewsVerson);
+		PlayerPrefs.SetInt("NewsVerson", GameManager.NewsVersion);
 		PlayerPrefs.Save();
 		New.SetActive(false);
 		UIWindowController.CreateWindow("GameNewsWindow", UIWindowState.Show, null);

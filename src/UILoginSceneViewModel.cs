@@ -241,7 +241,7 @@ public class UILoginSceneViewModel : UINetworkViewModelBase
 
         #endregion
 
-        GameManager.NewsVerson = JsonObjectUtility.Get<int>(jsObj, "newsVer");
+        GameManager.NewsVersion = JsonObjectUtility.Get<int>(jsObj, "newsVer");
         var token = JsonObjectUtility.Get<string>(jsObj, "token");
         // An empty token in the reply deletes the stored one, so the next start has no token to
         // log in with.

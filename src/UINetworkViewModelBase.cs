@@ -18,7 +18,7 @@ public abstract class UINetworkViewModelBase : UIViewModelBase {
     {
         GameManager.Network.NetworkStateChanged += Network_NetworkStateChanged;
         base.OnEnable();
-        GameManager.UpdateWatingMessages();
+        GameManager.UpdateWaitingMessages();
 
         HandleOpenURL("OnEnable");
     }

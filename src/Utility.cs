@@ -11,7 +11,7 @@ public static class Utility
     {
         _texture2DCache = new Dictionary<string, Texture2D>();
         _setTexture2DWorkingQueue = new Queue<KeyValuePair<string, UITexture>>();
-        _setTexutreIsWorking = false;
+        _setTextureIsWorking = false;
         _counter = 0;
 
         _setSpriteWorkingQueue = new Queue<KeyValuePair<string, UISprite>>();
@@ -20,7 +20,7 @@ public static class Utility
     }
     static Dictionary<string, Texture2D> _texture2DCache;
     static Queue<KeyValuePair<string, UITexture>> _setTexture2DWorkingQueue ;
-    static bool _setTexutreIsWorking ;
+    static bool _setTextureIsWorking ;
     static int _counter;
 
     /// <summary>
@@ -35,11 +35,11 @@ public static class Utility
             yield break;
         }
         _setTexture2DWorkingQueue.Enqueue(new KeyValuePair<string, UITexture>(fileName,texture));
-        if (_setTexutreIsWorking)
+        if (_setTextureIsWorking)
         {
             yield break;
         }
-        _setTexutreIsWorking = true;
+        _setTextureIsWorking = true;
         while (_setTexture2DWorkingQueue.Count > 0)
         {
             // Peek rather than dequeue, so this entry keeps Count above zero while its file loads.
@@ -103,7 +103,7 @@ public static class Utility
             _setTexture2DWorkingQueue.Dequeue();
         }
         // The flag is cleared only once the queue is empty, and only by the coroutine that set it.
-        _setTexutreIsWorking = false;
+        _setTextureIsWorking = false;
     }
 
     /// <summary>
@@ -227,7 +227,7 @@ public static class Utility
         }
     }
 
-    public static string ConverToSafeNumber(long money)
+    public static string ConvertToSafeNumber(long money)
     {
         // From 100,000,000 up the value uses 亿 (divide by 1e8), e.g. 150,000,000 gives "1.50亿".
         // From 1,000,000 up it uses 万 (divide by 1e4), e.g. 1,234,567 gives "123.46万". Below

@@ -40,7 +40,7 @@ public class iOSHandler : MonoBehaviour {
 							PlayerPrefs.Save();
 						}
 							
-						GameManager.NewsVerson = result.Get<int>("newsVer");
+						GameManager.NewsVersion = result.Get<int>("newsVer");
 
 
 						// 本次登录成功后的服务器生成的token
