@@ -24,8 +24,8 @@ internal static class CacheFileManager
     /// </summary>
     static CacheFileManager()
     {
-        var type = Assembly.GetExecutingAssembly();
-        var types = type.GetTypes().Where(p => p.GetInterfaces().Any(pp => pp == typeof(ICacheFileData)));
+        var assembly = Assembly.GetExecutingAssembly();
+        var types = assembly.GetTypes().Where(p => p.GetInterfaces().Any(pp => pp == typeof(ICacheFileData)));
         foreach (var t in types)
         {
             var properties = t.GetProperties();
@@ -36,11 +36,11 @@ internal static class CacheFileManager
                 {
                     if (!_customCacheFileSerializers.ContainsKey(attr.CustomCacheFileData))
                     {
-                        var cmd = Activator.CreateInstance(attr.CustomCacheFileData) as CacheFileSerializerBase;
-                        DebugOutput.LogError("Add:  key = " + attr.CustomCacheFileData + "   value = " + cmd.GetType());
+                        var serializer = Activator.CreateInstance(attr.CustomCacheFileData) as CacheFileSerializerBase;
+                        DebugOutput.LogError("Add:  key = " + attr.CustomCacheFileData + "   value = " + serializer.GetType());
                         // Keyed by the created instance's own type, which equals the attribute
                         // type, so the ContainsKey check above stops duplicates.
-                        _customCacheFileSerializers.Add(cmd.GetType(), cmd);
+                        _customCacheFileSerializers.Add(serializer.GetType(), serializer);
                     }
                 }
             }
@@ -278,10 +278,10 @@ internal static class CacheFileManager
     /// The request uses the first element's RemoteType for every element, so the array must be
     /// non-empty and all of one remote type. Results are matched to instances by position.
     /// </summary>
-    public static void LoadDatasFromRemote<T>(T[] instance, Action<T[]> callback)
+    public static void LoadDatasFromRemote<T>(T[] instances, Action<T[]> callback)
     where T : ICacheFileData
     {
-        GameManager.Network.Request("hall.resourceHandler.get" + instance[0].RemoteType).Add("id", instance.ToJsonArray(p => p.Id)).OnResponse((response, data) =>
+        GameManager.Network.Request("hall.resourceHandler.get" + instances[0].RemoteType).Add("id", instances.ToJsonArray(p => p.Id)).OnResponse((response, data) =>
         {
             if (data.IsOK())
             {
@@ -292,14 +292,14 @@ internal static class CacheFileManager
                     int count = 0;
                     foreach (JsonObject result in results)
                     {
-                        FillDatas(instance[index], result, () =>
+                        FillDatas(instances[index], result, () =>
                         {
                             count++;
                             // Completes only when the number of results equals the array length. A
                             // shorter result list never calls back.
-                            if (count == instance.Length)
+                            if (count == instances.Length)
                             {
-                                callback(instance);
+                                callback(instances);
                             }
                         });
                         index++;

@@ -69,12 +69,12 @@ public class CardAction : MonoBehaviour
         this.View.SetView(data);
     }
 
-    internal void MovePoker(Vector3 vector3,float timeScale)
+    internal void MovePoker(Vector3 localPosition,float timeScale)
     {
         // Here the running tween is killed without completing, so the move starts from the card's
         // current position.
         this.transform.DOKill(false);
-        this.transform.DOLocalMove(vector3, timeScale);
+        this.transform.DOLocalMove(localPosition, timeScale);
     }
 
     internal void SelectPoker()

@@ -403,16 +403,16 @@ public static class CardHelper {
 			return cards;
 		}
 
-		var t = new List<Card>() { };
-		foreach (var i in cards) {
+		var result = new List<Card>() { };
+		foreach (var card in cards) {
 			// Reference comparison moves only that exact instance to the front. Equal cards that
 			// are other objects keep their order.
-			if ((object)i == (object)keyCard) {
-				t.Insert(0, i);
+			if ((object)card == (object)keyCard) {
+				result.Insert(0, card);
 			} else {
-				t.Add(i);
+				result.Add(card);
 			}
 		}
-		return t;
+		return result;
 	}
 }

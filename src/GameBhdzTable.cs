@@ -76,8 +76,8 @@ class GameBhdzTable : GameTableBase
             // the same token.
             var token = (string)values[0];
             var remark = (string)values[1];
-            var _title = (string)values[2];
-            UIMessageBox.ShowMessageBox(remark, _title, new MessageBoxButtonData("确定", (b) =>
+            var title = (string)values[2];
+            UIMessageBox.ShowMessageBox(remark, title, new MessageBoxButtonData("确定", (b) =>
             {
                 GameManager.Network.Notify("game.gameHandler.action")
                 .Add("action", "vote")
@@ -172,38 +172,38 @@ class GameBhdzTable : GameTableBase
             {
                 PlayerBhdzResultData result = new PlayerBhdzResultData();
                 result.UID = JsonObjectUtility.Get<int>(player, "uid");
-                var _values = player.GetArray("values");
-                if (_values != null)
+                var playerValues = player.GetArray("values");
+                if (playerValues != null)
                 {
                     // Per-player values are read in sequence: the number of cards left, that many
                     // card bytes, score, total score, cards index and finished index. When the
                     // game has ended, five more follow: max score, win count, lose count, final
                     // total and prize. For example, 2 cards left gives 7 values, or 12 at the end.
                     var index = 0;
-                    var pokerLeft = (int)_values[index++];
+                    var pokerLeft = (int)playerValues[index++];
                     result.PokerLeft = pokerLeft;
                     while (pokerLeft > 0)
                     {
-                        result.HandPokers.Add(new Card((byte)(int)_values[index++]));
+                        result.HandPokers.Add(new Card((byte)(int)playerValues[index++]));
                         pokerLeft--;
                     }
-                    result.Score = (int)_values[index++];
-                    result.TotalScore = (int)_values[index++];
+                    result.Score = (int)playerValues[index++];
+                    result.TotalScore = (int)playerValues[index++];
                     GetGameInfo(result.UID).Score = result.TotalScore;
-                    result.CardsIndex = (int)_values[index++];
-                    result.FinishedIndex =(int)_values[index++];
+                    result.CardsIndex = (int)playerValues[index++];
+                    result.FinishedIndex =(int)playerValues[index++];
                     results.PlayerResults.Add(result);
                     if (results.End)
                     {
                         result.FinalData.UID = result.UID;
-                        result.FinalData.MaxScore = (int)_values[index++];
-                        result.FinalData.WinCount = (int)_values[index++];
-                        result.FinalData.LoseCount = (int)_values[index++];
-                        result.FinalData.TotalScore = (int)_values[index++];
+                        result.FinalData.MaxScore = (int)playerValues[index++];
+                        result.FinalData.WinCount = (int)playerValues[index++];
+                        result.FinalData.LoseCount = (int)playerValues[index++];
+                        result.FinalData.TotalScore = (int)playerValues[index++];
                         // At the end of the game the final total replaces the round total set
                         // earlier.
                         GetGameInfo(result.UID).Score = result.FinalData.TotalScore;
-                        result.FinalData.Prize = (int)_values[index++];
+                        result.FinalData.Prize = (int)playerValues[index++];
                     }
                 }
             }

@@ -155,21 +155,20 @@ class GameCddTable : GameTableBase
         cards.Add(GameManager.Rule.ParseCards(group, anchorCard));
         // Example: for action 300, the meld occupies indices 2..5, so the bar count sits at index
         // 6 and the first bar starts at index 7.
-        int idx2 = idx + count;
-        if (values.Count >= idx2 + 1)
+        int barCountIdx = idx + count;
+        if (values.Count >= barCountIdx + 1)
         {
-            int bars = (int)values[idx2];
-            int idx3 = idx2 + 1;
+            int bars = (int)values[barCountIdx];
+            int firstBarIdx = barCountIdx + 1;
             for (int i = 0; i < bars; ++i)
             {
-                int startIdx = idx3 + i * 3;
+                int startIdx = firstBarIdx + i * 3;
                 Card c1 = new Card((int)values[startIdx]);
                 Card c2 = new Card((int)values[startIdx + 1]);
                 Card c3 = new Card((int)values[startIdx + 2]);
-                List<Card> group2 = new List<Card>() { c1, c2, c3 };
+                List<Card> barGroup = new List<Card>() { c1, c2, c3 };
                 // For bars, the first card of each triple is used as the anchor.
-                PlayCards pc = GameManager.Rule.ParseCards(group2, c1);
-                cards.Add(pc);
+                cards.Add(GameManager.Rule.ParseCards(barGroup, c1));
             }
         }
         GameManager.SendGameMessage(new GameMessage("OnAction")
@@ -315,10 +314,10 @@ class GameCddTable : GameTableBase
             // Values are read in order through vIdx, so each block must match the server layout.
             // The layout is: score, total score, then the winner block (only for the winner), then
             // the final block (only when End is set).
-            var player_values = player.GetArray("values").Select(x => (int)x).ToList();
+            var playerValues = player.GetArray("values").Select(x => (int)x).ToList();
             int vIdx = 0;
-            pd.Score = player_values[vIdx++];
-            pd.TotalScore = player_values[vIdx++];
+            pd.Score = playerValues[vIdx++];
+            pd.TotalScore = playerValues[vIdx++];
             // GetGameInfo returns null for a uid that is not seated; only a seat keeps the score.
             var gameInfo = GetGameInfo(pd.UID);
             if (gameInfo != null)
@@ -330,27 +329,27 @@ class GameCddTable : GameTableBase
             if (pd.UID == result.WinnerUid)
             {
                 //赢家单局积分
-                pd.SingleScore = player_values[vIdx++];
+                pd.SingleScore = playerValues[vIdx++];
                 //赢家得分系数
-                pd.TotalPoint = player_values[vIdx++];
+                pd.TotalPoint = playerValues[vIdx++];
                 //最后胡牌
-                pd.KeyCardCodeOfWin = player_values[vIdx++];
+                pd.KeyCardCodeOfWin = playerValues[vIdx++];
                 //点炮玩家
-                pd.LoserUID = player_values[vIdx++];
-                ///胡牌组合
+                pd.LoserUID = playerValues[vIdx++];
+                //胡牌组合
                 pd.Melds = new List<ResultMeld>();
                 // The winner block always holds exactly 7 melds. Each meld is type, point, length,
                 // then that many card codes.
                 for (int i = 0; i < 7; ++i)
                 {
                     ResultMeld rd = new ResultMeld();
-                    rd.Type = player_values[vIdx++];
-                    rd.Point = player_values[vIdx++];
-                    int cardLength = player_values[vIdx++];
+                    rd.Type = playerValues[vIdx++];
+                    rd.Point = playerValues[vIdx++];
+                    int cardLength = playerValues[vIdx++];
                     rd.CardCodes = new List<int>();
                     for (int j = 0; j < cardLength; ++j)
                     {
-                        rd.CardCodes.Add(player_values[vIdx++]);
+                        rd.CardCodes.Add(playerValues[vIdx++]);
                     }
                     pd.Melds.Add(rd);
                 }
@@ -369,11 +368,11 @@ class GameCddTable : GameTableBase
             {
                 pd.FinalData = new FinalResultData();
                 pd.FinalData.UID = pd.UID;
-                pd.FinalData.MaxScore = player_values[vIdx++];
-                pd.FinalData.WinCount = player_values[vIdx++];
-                pd.FinalData.LoseCount = player_values[vIdx++];
+                pd.FinalData.MaxScore = playerValues[vIdx++];
+                pd.FinalData.WinCount = playerValues[vIdx++];
+                pd.FinalData.LoseCount = playerValues[vIdx++];
                 pd.FinalData.TotalScore = pd.TotalScore;
-                pd.FinalData.Prize = player_values[vIdx++];
+                pd.FinalData.Prize = playerValues[vIdx++];
             }
 
             result.PlayerResults.Add(pd);

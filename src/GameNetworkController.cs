@@ -27,7 +27,7 @@ internal class GameNetworkController
     /// <summary>
     /// Records which routes each owner registered, until that owner or all are unregistered.
     /// </summary>
-    private Dictionary<object, HashSet<string>> _dispatchers = new Dictionary<object, HashSet<string>>();
+    private Dictionary<object, HashSet<string>> _routesByOwner = new Dictionary<object, HashSet<string>>();
 
     private Dictionary<string, HashSet<Action<JsonObject>>> _events = new Dictionary<string, HashSet<Action<JsonObject>>>();
 
@@ -362,14 +362,14 @@ internal class GameNetworkController
     public void UnregisterEvents(object sender)
     {
         HashSet<string> routes;
-        if (_dispatchers.TryGetValue(sender, out routes))
+        if (_routesByOwner.TryGetValue(sender, out routes))
         {
             // Only the sender's own callbacks go; other owners keep theirs on the same routes.
             foreach (var route in routes)
             {
                 _events[route].RemoveWhere(callback => callback.Target == sender);
             }
-            _dispatchers.Remove(sender);
+            _routesByOwner.Remove(sender);
         }
     }
 
@@ -378,7 +378,7 @@ internal class GameNetworkController
     /// </summary>
     public void UnregisterAllEvents()
     {
-        _dispatchers.Clear();
+        _routesByOwner.Clear();
         _events.Clear();
     }
 
@@ -390,14 +390,14 @@ internal class GameNetworkController
     /// <param name="callback">时间处理方法</param>
     public void RegisterEvent(object sender, string route, Action<JsonObject> callback)
     {
-        if (!_dispatchers.ContainsKey(sender))
+        if (!_routesByOwner.ContainsKey(sender))
         {
-            _dispatchers.Add(sender, new HashSet<string>());
+            _routesByOwner.Add(sender, new HashSet<string>());
         }
-        var s = _dispatchers[sender];
-        if (!s.Contains(route))
+        var routes = _routesByOwner[sender];
+        if (!routes.Contains(route))
         {
-            s.Add(route);
+            routes.Add(route);
         }
 
         if (!_events.ContainsKey(route))

@@ -79,16 +79,16 @@ public static class GameSettingManager
             {
                 // Matches every bus whose name contains "Sound", not just one with that exact
                 // name.
-                var buss = MasterAudio.GroupBuses.Where(p => p.busName.Contains(SoundBusName));
-                foreach (var bus in buss)
+                var buses = MasterAudio.GroupBuses.Where(p => p.busName.Contains(SoundBusName));
+                foreach (var bus in buses)
                 {
                     MasterAudio.UnmuteBus(bus.busName);
                 }
             }
             else
             {
-                var buss = MasterAudio.GroupBuses.Where(p => p.busName.Contains(SoundBusName));
-                foreach (var bus in buss)
+                var buses = MasterAudio.GroupBuses.Where(p => p.busName.Contains(SoundBusName));
+                foreach (var bus in buses)
                 {
                     MasterAudio.MuteBus(bus.busName);
                 }

@@ -188,7 +188,7 @@ public class GameTableViewModel : UINetworkViewModelBase {
 		InitHandsUI();
 		UpdateIndication();
 		InitPlayedCardsOfPlayers();
-		InitPlayCardsesOfPlayed();
+		InitPlayCardsesOfPlayers();
 		InitCurrentCard();
 		UpdateDeclaredPoints();
 		AutoDiscardDrawnCard();
@@ -277,7 +277,7 @@ public class GameTableViewModel : UINetworkViewModelBase {
 		}
 	}
 
-	private void InitPlayCardsesOfPlayed() {
+	private void InitPlayCardsesOfPlayers() {
 		if (PokerTable.PlayingState > 10) {
 			UpdatePlayCardsesOfPlayers();
 		} else {

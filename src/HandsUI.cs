@@ -326,13 +326,13 @@ public class HandsUI : MonoBehaviour
 				MasterAudio.PlaySound("Audio_Card_Click");
 				MoveCardUIToOtherCardsUI(_selectedCardUI, position);
 			}
-			DeselectedCardUI();
+			DeselectCardUI();
 		}
 		else if (_selectedCardsUI != null)
 		{
 			MasterAudio.PlaySound("Audio_Card_Click");
 			MoveCardsUI(_selectedCardsUI, position);
-			DeselectedCardsUI();
+			DeselectCardsUI();
 		}
 	}
 
@@ -351,14 +351,14 @@ public class HandsUI : MonoBehaviour
 		ShowIndicatorOfCardsUI(_selectedCardsUI, position);
 	}
 
-	private void DeselectedCardUI()
+	private void DeselectCardUI()
 	{
 		RemoveIndicatorOfCardUI();
 		_selectedCardUI.Covered = false;
 		_selectedCardUI = null;
 	}
 
-	private void DeselectedCardsUI()
+	private void DeselectCardsUI()
 	{
 		RemoveIndicatorOfCardsUI();
 		_selectedCardsUI = null;
@@ -439,7 +439,7 @@ public class HandsUI : MonoBehaviour
 			// cancels the drag.
 			if(_selectedCardUI.Card == card || _selectedCardUI.Card.Code == card.Code)
 			{
-				DeselectedCardUI();
+				DeselectCardUI();
 			}
 		}
 
@@ -447,7 +447,7 @@ public class HandsUI : MonoBehaviour
 		{
 			if(_selectedCardsUI.ContainsCard(card))
 			{
-				DeselectedCardsUI();
+				DeselectCardsUI();
 			}
 		}
 	}

@@ -109,16 +109,16 @@ public class LocationUI : MonoBehaviour
 
 	private void InitPlayer2()
 	{
-		var one = GameManager.GameTable.Current.PlayerBaseData[2];
-		if (one.UID == 0)
+		var two = GameManager.GameTable.Current.PlayerBaseData[2];
+		if (two.UID == 0)
 		{
 			return;
 		}
 
-		CacheFileManager.SetImage(one.AvatarUrl, _portrait2);
-		_name2.text = one.NickName;
+		CacheFileManager.SetImage(two.AvatarUrl, _portrait2);
+		_name2.text = two.NickName;
 		_name2.gameObject.SetActive(true);
-		_uid2.text = $"UID：{one.UID}";
+		_uid2.text = $"UID：{two.UID}";
 		_uid2.gameObject.SetActive(true);
 	}
 

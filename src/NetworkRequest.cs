@@ -47,7 +47,7 @@ internal class NetworkRequest
     /// <summary>
     /// Exposed publicly as a property, but normally set through OnTimeOut.
     /// </summary>
-    public Action<NetworkRequest> _onTimeOutCallback { get; set; }
+    public Action<NetworkRequest> OnTimeOutCallback { get; set; }
 
     /// <summary>
     /// When true, a timeout drops the whole connection, not just this request.
@@ -207,7 +207,7 @@ internal class NetworkRequest
 
     public NetworkRequest OnTimeOut(Action<NetworkRequest> callback)
     {
-        _onTimeOutCallback = callback;
+        OnTimeOutCallback = callback;
         return this;
     }
 
@@ -221,9 +221,9 @@ internal class NetworkRequest
         {
             GameManager.Network.Disconnect();
         }
-        if (_onTimeOutCallback != null)
+        if (OnTimeOutCallback != null)
         {
-            _onTimeOutCallback(this);
+            OnTimeOutCallback(this);
         }
 
         this.SendEvent(true);

@@ -148,9 +148,9 @@ public abstract class Rule
         int i = 0;
         while (i < categorysOf2.Count)
         {
-            var card10 = categorysOf2[i].Key;
+            var pairCard = categorysOf2[i].Key;
             // Tries the single just below the pair first, then the one just above.
-            var formerCard = card10.GetStaticCardOfFormer();
+            var formerCard = pairCard.GetStaticCardOfFormer();
             var indexOfFormerCard = cardsOf1.IndexOfCard(formerCard);
             if (indexOfFormerCard != -1)
             {
@@ -163,7 +163,7 @@ public abstract class Rule
             }
             else
             {
-                var latterCard = card10.GetStaticCardOfLatter();
+                var latterCard = pairCard.GetStaticCardOfLatter();
                 var indexOfLatterCard = cardsOf1.IndexOfCard(latterCard);
                 if (indexOfLatterCard != -1)
                 {
@@ -199,14 +199,14 @@ public abstract class Rule
             var things = new List<Card>();
             var card = cardsOf1[i];
             things.Add(card);
-            var card1 = card.GetStaticCardWhichIsSameNumberAndOppositeType();
-            var index = cardsOf1.IndexOfCard(card1);
-            var card2 = card.GetStaticCardOfLatter();
-            var index2 = cardsOf1.IndexOfCard(card2);
-            if (index != -1)
-                things.Add(cardsOf1[index]);
-            if (index2 != -1)
-                things.Add(cardsOf1[index2]);
+            var oppositeTypeCard = card.GetStaticCardWhichIsSameNumberAndOppositeType();
+            var indexOfOppositeTypeCard = cardsOf1.IndexOfCard(oppositeTypeCard);
+            var latterCard = card.GetStaticCardOfLatter();
+            var indexOfLatterCard = cardsOf1.IndexOfCard(latterCard);
+            if (indexOfOppositeTypeCard != -1)
+                things.Add(cardsOf1[indexOfOppositeTypeCard]);
+            if (indexOfLatterCard != -1)
+                things.Add(cardsOf1[indexOfLatterCard]);
             // A lone single is skipped; one with a partner is grouped and taken out of the list,
             // so i now points at the next card.
             if (things.Count < 2)

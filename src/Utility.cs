@@ -121,13 +121,13 @@ public static class Utility
     static bool _setSpriteIsWorking;
     static int _setSpriteCounter;
 
-    public static IEnumerator StartSetUISprite(string name, UISprite texture)
+    public static IEnumerator StartSetUISprite(string name, UISprite sprite)
     {
-        if (texture == null)
+        if (sprite == null)
         {
             yield break;
         }
-        _setSpriteWorkingQueue.Enqueue(new KeyValuePair<string, UISprite>(name, texture));
+        _setSpriteWorkingQueue.Enqueue(new KeyValuePair<string, UISprite>(name, sprite));
         // Waiting a frame before claiming the worker lets every request made in the same frame
         // join one batch.
         yield return 1;

@@ -44,11 +44,11 @@ public class iOSHandler : MonoBehaviour {
 
 
 						// 本次登录成功后的服务器生成的token
-						string tk = result.Get<string>("token");
+						string token = result.Get<string>("token");
 						// A missing or empty token leaves the previously stored one in place.
-						if (!string.IsNullOrEmpty(tk))
+						if (!string.IsNullOrEmpty(token))
 						{
-							PlayerPrefs.SetString("token", tk);
+							PlayerPrefs.SetString("token", token);
 						}
 					} else {
 						UIMessageBox.ShowMessageBox ("登录发生异常", "暂时无法登录，请稍后再试...",
