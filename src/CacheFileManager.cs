@@ -429,8 +429,7 @@ internal static class CacheFileManager
             {
                 byte[] bytes = new byte[fs.Length];
                 fs.Read(bytes, 0, System.Convert.ToInt32(fs.Length));
-                var text = UTF8Encoding.UTF8.GetString(bytes);
-                return text;
+                return UTF8Encoding.UTF8.GetString(bytes);
             }
         }
         return null;

@@ -239,8 +239,7 @@ class GameBhdzTable : GameTableBase
                         {
                             foreach (int value in values)
                             {
-                                byte b = (byte)value;
-                                gameInfo.HandPokers.Add(new Card(b));
+                                gameInfo.HandPokers.Add(new Card((byte)value));
                             }
                         }
                     }

@@ -509,8 +509,7 @@ internal class GameNetworkController
                             // Added to history before sending, so the reply callback always finds
                             // its node.
                             request.HistoryNode = this.AddToHistory(request);
-                            uint reqId = CurrentClient.request(request.Route, request.Parameters, request.Done);
-                            request.ReqId = reqId;
+                            request.ReqId = CurrentClient.request(request.Route, request.Parameters, request.Done);
                         }
                         else
                         {
@@ -521,9 +520,7 @@ internal class GameNetworkController
                     else
                     {
                         request.HistoryNode = this.AddToHistory(request);
-                        uint reqId = CurrentClient.request(request.Route, request.Parameters, request.Done);
-
-                        request.ReqId = reqId;
+                        request.ReqId = CurrentClient.request(request.Route, request.Parameters, request.Done);
                     }
                 }
                 else
@@ -536,8 +533,7 @@ internal class GameNetworkController
             {
                 // NeedConnected false sends even before IsConnected, as used for the gate step.
                 request.HistoryNode = this.AddToHistory(request);
-                uint reqId = CurrentClient.request(request.Route, request.Parameters, request.Done);
-                request.ReqId = reqId;
+                request.ReqId = CurrentClient.request(request.Route, request.Parameters, request.Done);
             }
         }
 

@@ -85,14 +85,12 @@ public class GameSFXController
 			_loaded = true;
 		}
 
-		// The name must equal a key exactly; an unknown key plays nothing.
-		string fxKey = name;
-
 		DebugOutput.LogError(name);
 
-		if (_sfx.ContainsKey(fxKey))
+		// The name must equal a key exactly; an unknown key plays nothing.
+		if (_sfx.ContainsKey(name))
 		{
-			List<string> lstSFX = _sfx[fxKey];
+			List<string> lstSFX = _sfx[name];
 			MasterAudio.PlaySound(lstSFX[_rnd.Next(0, lstSFX.Count)]);
 		}
 	}

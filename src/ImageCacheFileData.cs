@@ -17,7 +17,7 @@ internal class ImageCacheFileData : CacheFileSerializerBase<string>
         var url = sbr.ReadString();
         if (CacheFileManager.CheckImage(url))
         {
-            Texture t = CacheFileManager.GetImage(url);
+            CacheFileManager.GetImage(url);
             callback(url);
         }
         else

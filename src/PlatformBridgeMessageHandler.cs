@@ -28,9 +28,8 @@ public class PlatformBridgeMessageHandler : MonoBehaviour
         if (!string.IsNullOrEmpty(code))
         {
             // The login token is the auth code with a "wx:" prefix.
-            var t = "wx:";
             GameManager.Network.Request("connector.gameHandler.entry")
-                .Add("token", t + code)
+                .Add("token", "wx:" + code)
                 .Add("clientInfo", GameManager.DeviceInfo.ToJsonObject())
                 .Add("deviceId", GameManager.DeviceInfo.DeviceId)
                 .OnResponse((request, result) =>

@@ -87,8 +87,7 @@ public class SimpleBinaryReader {
         long lo = ReadUInt32();
         // lo comes from a UInt32, so it is not sign-extended. Bytes 00 00 00 01 00 00 00 02 give
         // (1 << 32) | 2 = 4294967298.
-        long res = (hi << 32) | lo;
-        return res;
+        return (hi << 32) | lo;
     }
 
     /// <summary>
@@ -187,7 +186,7 @@ public class SimpleBinaryReader {
         if (_index + 1 > _size) {
             return 0;
         }
-        return (byte)(_data[_index++]);
+        return _data[_index++];
     }
 
     public byte[] ReadBytes() {
@@ -220,8 +219,7 @@ public class SimpleBinaryReader {
         }
         UInt64 hi = ReadUInt32();
         UInt64 lo = ReadUInt32();
-        UInt64 res = (hi << 32) | lo;
-        return res;
+        return (hi << 32) | lo;
     }
     /// <summary>
     /// read UInt32

@@ -163,8 +163,7 @@ public static class Utility
         var coreObj = GameObject.FindGameObjectWithTag("Core");
         if (coreObj != null)
         {
-            var uiViewModel = coreObj.GetComponent<UIViewModelBase>();
-            return uiViewModel;
+            return coreObj.GetComponent<UIViewModelBase>();
         }
         return null;
     }

@@ -134,8 +134,7 @@ public class iOSPlatformBridge : PlatformBridgeBase
 
     public static string GetIPv6 (string mHost)
     {
-        var mHostIP = getIPv6 (mHost);
-        return mHostIP;
+        return getIPv6 (mHost);
     }
 
     /// <summary>
