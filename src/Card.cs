@@ -91,8 +91,8 @@ public class Card
 
     public override string ToString()
     {
-        // Assumes the enum value 0 means the small kind and the number enum starts at 0.
-        string t = (int)Type == 0 ? "小" : "大";
+        // Assumes the number enum starts at 0.
+        string t = Type == CardType.Little ? "小" : "大";
         int number = (int)Number + 1;
         return t + number;
     }

@@ -6,12 +6,12 @@ using UnityEngine;
 // 牌助手
 public static class CardHelper {
 
-	// 小物
-	public static Card LittleOne = new Card(CardNumber.One, CardType.Little);
 	/// <summary>
 	/// Each card value has exactly one shared instance here, so lookups and dictionary keys built
 	/// from these fields always return the same object for equal cards.
 	/// </summary>
+	// 小物
+	public static Card LittleOne = new Card(CardNumber.One, CardType.Little);
 	public static Card LittleTwo = new Card(CardNumber.Two, CardType.Little);
 	public static Card LittleThree = new Card(CardNumber.Three, CardType.Little);
 	public static Card LittleFour = new Card(CardNumber.Four, CardType.Little);

@@ -273,7 +273,7 @@ public class ChowUI : MonoBehaviour
 
     private static void PlaySoundOfClick()
     {
-        MasterAudio.PlaySound("Audio_Card_Click");
+        MasterAudio.PlaySound(GameConstants.CardClickSoundName);
     }
 
     private void ShowFollowView1(Declaration chow)

@@ -303,7 +303,7 @@ internal class GameNetworkController
                 if (gateIp != null)
                 {
                     //连接网关服务器
-                    this.Connect(gateIp.ToString(), 85, null, (data) =>
+                    this.Connect(gateIp.ToString(), GameConstants.GateServerPort, null, (data) =>
                     {
                         Loom.QueueOnMainThread(() =>
                         {

@@ -29,7 +29,7 @@ class GameTableController
     /// </summary>
     public void CreateNew(string id, string type, int step, int maxStep, PlayerInfoData[] baseData, GameInfoData[] users, GameTableConfigData config, GameTableStateData data)
     {
-        Type = "ScEqs";
+        Type = GameConstants.GameType;
         Current = new GameCddTable(id, config);
 
         GameManager.GameResult = new ResultData();

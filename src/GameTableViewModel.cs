@@ -89,7 +89,7 @@ public class GameTableViewModel : UINetworkViewModelBase {
 	#region 基本方法
 	void Awake() {
 		_drawCardPosition = _currentCardUI.transform.position;
-		_version.text = "v1.1.1";
+		_version.text = GameConstants.GameVersionText;
 	}
 
 	protected void Start() {
@@ -288,7 +288,7 @@ public class GameTableViewModel : UINetworkViewModelBase {
 	private void UpdateHandsUI() {
 		// It is my turn only in state 20 when the playing UID is mine. The hand accepts clicks and
 		// the tip shows only then.
-		bool isMyTurn = PokerTable.PlayingState == 20 && PokerTable.PlayingUid == GameManager.MyProfile.UID;
+		bool isMyTurn = PokerTable.PlayingState == GameState.ONPLAY && PokerTable.PlayingUid == GameManager.MyProfile.UID;
 		_handsUI._playCardEnable = isMyTurn;
 		_tip.SetActive(isMyTurn);
 	}
@@ -297,7 +297,7 @@ public class GameTableViewModel : UINetworkViewModelBase {
 		// In state 20, the current player is highlighted first. If there is none while waiting on
 		// declarations, round 0 highlights the banker and later rounds highlight everyone who may
 		// answer.
-		if (PokerTable.PlayingState == 20) {
+		if (PokerTable.PlayingState == GameState.ONPLAY) {
 			if (PokerTable.PlayingUid != 0) {
 				ShowIndication(PokerTable.PlayingTimeLeft, PokerTable.PlayingUid);
 			} else if (PokerTable.Waiting) {
@@ -357,7 +357,7 @@ public class GameTableViewModel : UINetworkViewModelBase {
 	}
 
 	private void InitCurrentCard() {
-		if (PokerTable.PlayingState == 20) {
+		if (PokerTable.PlayingState == GameState.ONPLAY) {
 			int uid = 0;
 			Card card = null;
 			// Seats are scanned in order, and the first one with a drawn card or a last-played

@@ -292,7 +292,7 @@ public class HandsUI : MonoBehaviour
 			SelectCardsUI(cardUI, position);
 		}
 		
-		MasterAudio.PlaySound("Audio_Card_Click");
+		MasterAudio.PlaySound(GameConstants.CardClickSoundName);
 	}
 
 	private void Move(Vector3 position)
@@ -323,14 +323,14 @@ public class HandsUI : MonoBehaviour
 			}
 			else
 			{
-				MasterAudio.PlaySound("Audio_Card_Click");
+				MasterAudio.PlaySound(GameConstants.CardClickSoundName);
 				MoveCardUIToOtherCardsUI(_selectedCardUI, position);
 			}
 			DeselectCardUI();
 		}
 		else if (_selectedCardsUI != null)
 		{
-			MasterAudio.PlaySound("Audio_Card_Click");
+			MasterAudio.PlaySound(GameConstants.CardClickSoundName);
 			MoveCardsUI(_selectedCardsUI, position);
 			DeselectCardsUI();
 		}

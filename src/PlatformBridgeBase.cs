@@ -70,7 +70,7 @@ public class PlatformBridgeBase
 
     public virtual int GetNetWorkType()
     {
-        return 10;
+        return NetWorkType.WiFi;
     }
     
     public virtual float GetBatteryLevel ()
