@@ -10,7 +10,7 @@ public class CacheFilePropertyAttribute : Attribute
 	public int Version = 1;
 
 	/// <summary>
-	/// 缓存文件数据。继承自<see cref="CacheFileData"/>。
+	/// 缓存文件数据。继承自<see cref="CacheFileSerializerBase"/>。
 	/// </summary>
 	public Type CustomCacheFileData;
 }

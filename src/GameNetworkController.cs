@@ -8,13 +8,11 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// 游戏网络控制器
+/// Game network controller: owns the client, queues requests and notifies until their
+/// preconditions hold, and expires requests that get no reply.
 /// </summary>
 internal class GameNetworkController
 {
-    /// <summary>
-    /// Game network controller: owns the client, queues requests and notifies until their
-    /// preconditions hold, and expires requests that get no reply.
-    /// </summary>
     public delegate void NetworkStateChangedEventHandler(NetworkState oldState, NetworkState newState);
 
     public event NetworkStateChangedEventHandler NetworkStateChanged;
@@ -383,11 +381,11 @@ internal class GameNetworkController
     }
 
     /// <summary>
-    /// 注册一个游戏时间
+    /// 注册一个游戏事件
     /// </summary>
     /// <param name="sender">事件所有者</param>
     /// <param name="route">事件路由</param>
-    /// <param name="callback">时间处理方法</param>
+    /// <param name="callback">事件处理方法</param>
     public void RegisterEvent(object sender, string route, Action<JsonObject> callback)
     {
         if (!_routesByOwner.ContainsKey(sender))

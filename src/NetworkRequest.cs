@@ -7,11 +7,11 @@ using System.Collections.Generic;
 /// </summary>
 internal class NetworkRequest
 {
+    private Action<NetworkRequest, JsonObject> _onResponseCallback;
+    private bool _sentEvent;
     /// <summary>
     /// Timeout defaults to 30 seconds. It only takes effect when Sent stamps ExpiredTime.
     /// </summary>
-    private Action<NetworkRequest, JsonObject> _onResponseCallback;
-    private bool _sentEvent;
     private float _timeoutLimit = 30f;
 
     /// <summary>

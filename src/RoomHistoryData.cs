@@ -10,7 +10,7 @@ public class RoomHistoryData
     }
 
     /// <summary>
-    /// TitleN
+    /// Title
     /// </summary>
     public String Title { get; set; }
 

@@ -26,7 +26,7 @@ public class TimeLocker
     /// </summary>
     public TimeSpan LockTime { get; private set; }
 
-    private DateTime _expiredTime = DateTime.MinValue;/// 锁定到期时间(不包括暂停的时间)
+    private DateTime _expiredTime = DateTime.MinValue;// 锁定到期时间(不包括暂停的时间)
     /// <summary>
     /// 锁定到期时间(加上暂停时间的到期时间)
     /// </summary>
