@@ -1,4 +1,3 @@
-using pomelo.area;
 using Pomelo.DotNetClient;
 using System;
 using System.Collections.Generic;

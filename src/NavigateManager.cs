@@ -1,8 +1,5 @@
 using System;
 using UnityEngine;
-using EK.Foundation.UI;
-using EK.Foundation.UI.MVVM;
-using EK.Foundation.UI.MVVM.Core;
 
 
 public static class NavigateManager

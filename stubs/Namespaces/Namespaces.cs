@@ -1,16 +1,6 @@
 // Stand-in for the libraries that src names only in using lines and uses nothing from. A using line
 // needs its namespace to exist, and a namespace in a referenced assembly exists only through the
-// types declared in it, so each holds one internal placeholder type. A namespace's parents come
-// with it (EK.Foundation.UI.MVVM.Core brings EK.Foundation.UI.MVVM and EK.Foundation.UI, as
-// DarkTonic comes with DarkTonic.MasterAudio), so only the innermost ones are declared here.
-
-// NavigateManager.cs (with EK.Foundation.UI and EK.Foundation.UI.MVVM).
-namespace EK.Foundation.UI.MVVM.Core
-{
-    internal static class UsingPlaceholder
-    {
-    }
-}
+// types declared in it, so each holds one internal placeholder type.
 
 // UICoolingComponent.cs, UIFeedbackWindow.cs, UIGameTableUser.cs, UIInputParentIdWindow.cs,
 // UIPlaySoundTrigger.cs.
@@ -31,14 +21,6 @@ namespace Gamnet
 
 // UIPokerTypeButtonController.cs.
 namespace Protocol.Data
-{
-    internal static class UsingPlaceholder
-    {
-    }
-}
-
-// GameNetworkController.cs.
-namespace pomelo.area
 {
     internal static class UsingPlaceholder
     {
