@@ -449,7 +449,7 @@ namespace GameServer
             state["serverTime"] = J.NowMs();
             state["ownerUid"] = table.OwnerUid;
             return J.Of("id", table.Id, "type", table.Type, "step", table.Step, "maxStep", table.MaxStep,
-                "players", players, "users", J.List(table.Users.Select(u => (object)J.Copy(u))),
+                "players", players, "users", J.List(table.Users.Select(u => J.Copy(u))),
                 "config", J.Copy(table.Config), "state", state);
         }
 

@@ -494,18 +494,6 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Pushes to the player's current connection, if any.
-        /// </summary>
-        void PushTo(int uid, string route, JsonObject body)
-        {
-            Session session;
-            if (_byUid.TryGetValue(uid, out session))
-            {
-                Push(session, route, body);
-            }
-        }
-
-        /// <summary>
         /// The clients that have entered the table.
         /// </summary>
         List<Session> AtTable(Table table)

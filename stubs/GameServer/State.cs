@@ -314,18 +314,18 @@ namespace GameServer
 
         public Account Guest(string deviceId)
         {
-            return Known(_byDevice, deviceId, "游客");
+            return FindOrAdd(_byDevice, deviceId, "游客");
         }
 
         public Account Wx(string code)
         {
-            return Known(_byWx, code, "微信");
+            return FindOrAdd(_byWx, code, "微信");
         }
 
         /// <summary>
         /// The account kept under that key, or a new one with that name prefix.
         /// </summary>
-        Account Known(Dictionary<string, Account> accounts, string key, string prefix)
+        Account FindOrAdd(Dictionary<string, Account> accounts, string key, string prefix)
         {
             Account account;
             if (!accounts.TryGetValue(key, out account))

@@ -231,9 +231,7 @@ public abstract class UIItemSlot : MonoBehaviour
     {
         if (s_held != null)
         {
-            var returned = Replace(s_held);
-            if (returned != s_held)
-                s_held = returned;
+            s_held = Replace(s_held);
         }
         else if (observedItem != null)
         {

@@ -61,7 +61,7 @@ namespace UnityEngine
         Wait _wait;
         float _resumeTime;
         int _stepFrame;
-        Func<bool> _until;
+        Func<bool> _waitWhile;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
@@ -85,7 +85,7 @@ namespace UnityEngine
                 return false;
             if (kind == Wait.Frame && (_stepFrame == Time.frameCount || Time.time < _resumeTime))
                 return false;
-            return _until == null || !_until();
+            return _waitWhile == null || !_waitWhile();
         }
 
         internal void Step()
@@ -114,7 +114,7 @@ namespace UnityEngine
                 var current = top.Current;
                 _wait = Wait.Frame;
                 _resumeTime = 0;
-                _until = null;
+                _waitWhile = null;
                 if (current is IEnumerator && !(current is CustomYieldInstruction))
                 {
                     _stack.Push((IEnumerator)current);
@@ -127,9 +127,9 @@ namespace UnityEngine
                 else if (current is WaitForFixedUpdate)
                     _wait = Wait.FixedUpdate;
                 else if (current is Coroutine)
-                    _until = () => !((Coroutine)current).Done;
+                    _waitWhile = () => !((Coroutine)current).Done;
                 else if (current is CustomYieldInstruction)
-                    _until = () => ((CustomYieldInstruction)current).keepWaiting;
+                    _waitWhile = () => ((CustomYieldInstruction)current).keepWaiting;
                 return;
             }
         }

@@ -533,11 +533,6 @@ namespace UnityEngine
             }
         }
 
-        internal static void Post(Action action)
-        {
-            s_context.Post(_ => action(), null);
-        }
-
         class MainThreadContext : SynchronizationContext
         {
             readonly ConcurrentQueue<(SendOrPostCallback, object)> _queue = new ConcurrentQueue<(SendOrPostCallback, object)>();

@@ -103,12 +103,12 @@ namespace UnityEngine
                 if (GetComponent(required.m_Type0) == null)
                     AddComponent(required.m_Type0);
             }
-            var component = AddComponentCopy(componentType);
+            var component = AddComponentSilently(componentType);
             EngineHost.ComponentAdded(component);
             return component;
         }
 
-        internal Component AddComponentCopy(Type componentType)
+        internal Component AddComponentSilently(Type componentType)
         {
             var component = (Component)Activator.CreateInstance(componentType, true);
             component.Attach(this);

@@ -1,5 +1,5 @@
 // Stand-in for the Unity modules that the scripts name: SceneManagement, Events, Analytics (events
-// are recorded and printed) and Advertisements (no ad is ever ready on this platform).
+// are printed) and Advertisements (no ad is ever ready on this platform).
 using System;
 using System.Collections.Generic;
 

@@ -159,7 +159,7 @@ namespace UnityEngine
             {
                 if (c is Transform)
                     continue;
-                map[c] = copy.AddComponentCopy(c.GetType());
+                map[c] = copy.AddComponentSilently(c.GetType());
                 EngineHost.ComponentAdded((Component)map[c]);
             }
             for (int i = 0; i < source.transform.childCount; i++)
