@@ -141,7 +141,7 @@ public class UILoginSceneViewModel : UINetworkViewModelBase
 
                         // If the token login fails, the stored token is dropped and the login
                         // button comes back for a manual login.
-                        GusetLogin(_ =>
+                        GuestLogin(_ =>
                         {
                             WeixinLoginButton.gameObject.SetActive(_isConnected);
                             ConnectedState.gameObject.SetActive(!_isConnected);
@@ -156,7 +156,7 @@ public class UILoginSceneViewModel : UINetworkViewModelBase
     /// Sends the stored token, or "guest:" plus the device id when none is stored. The callback
     /// runs only on a reply that is not OK.
     /// </summary>
-    private void GusetLogin(System.Action<JsonObject> callback)
+    private void GuestLogin(System.Action<JsonObject> callback)
     {
         var token = PlayerPrefs.GetString("token");
         GameManager.Network.Request("connector.gameHandler.entry").
@@ -301,7 +301,7 @@ public class UILoginSceneViewModel : UINetworkViewModelBase
         }
         else
         {
-            GusetLogin(data =>
+            GuestLogin(data =>
                            {
                                object code;
                                if (data.TryGetValue("code",out code))

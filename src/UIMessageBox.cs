@@ -145,9 +145,9 @@ public class UIMessageBox : MonoBehaviour , IWindowBehaviour
         return ShowMessageBox(messageBoxData);
     }
 
-    public static MessageBoxData ShowMessageBox(string title, string message, bool canclable, string cancelUrl, params MessageBoxButtonData[] btns)
+    public static MessageBoxData ShowMessageBox(string title, string message, bool cancelable, string cancelUrl, params MessageBoxButtonData[] btns)
     {
-        var messageBoxData = new MessageBoxData(title, message, canclable, cancelUrl, btns);
+        var messageBoxData = new MessageBoxData(title, message, cancelable, cancelUrl, btns);
         return ShowMessageBox(messageBoxData);
     }
 

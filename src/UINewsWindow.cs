@@ -28,7 +28,7 @@ public class UINewsWindow : MonoBehaviour
 		NewsTemplate.gameObject.SetActive(false);
 		// The request goes out only after the templates are hidden, so the copies made from them
 		// start inactive.
-		ToLoadDaata();
+		ToLoadData();
 	}
 	
 	// Update is called once per frame
@@ -51,7 +51,7 @@ public class UINewsWindow : MonoBehaviour
 		_defaultButtonID = datas;
 	}
 	
-	private void ToLoadDaata()
+	private void ToLoadData()
 	{
 		GameManager.Network.Request("connector.gameHandler.getGameNews").OnResponse(OnGameNewsResponse); ;
 	}

@@ -107,7 +107,7 @@ public class UIPokersController : MonoBehaviour
 		if(!IsMe)
 			return;
 		
-		var isPresing = false;
+		var isPressing = false;
 		if (Input.touchCount > 0)
 		{
 			Touch touch = Input.GetTouch (0);
@@ -117,10 +117,10 @@ public class UIPokersController : MonoBehaviour
 			var pokerPosition = PokerArea.transform.worldToLocalMatrix.MultiplyPoint(inputPoint);
 			if (PokerAreaRange.Contains(pokerPosition))
 			{
-				isPresing = true;
+				isPressing = true;
 			}
 		} 
-		if (!isPresing && Input.GetMouseButton(0))
+		if (!isPressing && Input.GetMouseButton(0))
 		{
 			_inputPosition = Input.mousePosition;
 			var inputPoint = UICamera.mainCamera.ScreenToWorldPoint(_inputPosition);
@@ -128,11 +128,11 @@ public class UIPokersController : MonoBehaviour
 			
 			if (PokerAreaRange.Contains(pokerPosition))
 			{
-				isPresing = true;
+				isPressing = true;
 			}
 		}
 		
-		IsPressing = isPresing;
+		IsPressing = isPressing;
 		if(IsPressing)
 			OnInputPressing(_inputPosition);
 	}
@@ -260,7 +260,7 @@ public class UIPokersController : MonoBehaviour
 		IsSending = false;
 		GameManager.SendGameMessage("OnFinishedSendPokers");
 	}
-	private bool IsWaittingLandlord = true;
+	private bool IsWaitingLandlord = true;
 	public void SendAPoker(Card data)
 	{
 		AddHandPoker(CreatePoker(data));
@@ -312,15 +312,15 @@ public class UIPokersController : MonoBehaviour
 		ClearPoker(LastPlayPokerDatas);
 		if(datas !=null && datas.Count() > 0)
 		{ 
-			var playAbleCards = Rule.ParseCards(datas.ToList()).Cards.AsEnumerable().Reverse().ToList();
+			var playableCards = Rule.ParseCards(datas.ToList()).Cards.AsEnumerable().Reverse().ToList();
 			
-			int right = -Increment*(playAbleCards.Count - 1)/2;
-			for (int i = 0; i < playAbleCards.Count; i++)
+			int right = -Increment*(playableCards.Count - 1)/2;
+			for (int i = 0; i < playableCards.Count; i++)
 			{ 
-				var poker = GetPoker(playAbleCards[i]);
+				var poker = GetPoker(playableCards[i]);
 				if(poker == null)
 				{ 
-					poker = CreatePoker(playAbleCards[i]);
+					poker = CreatePoker(playableCards[i]);
 				}
 				poker.View.SetPokerDepth(i * 2 + 50);
 				if(poker != null)
@@ -344,7 +344,7 @@ public class UIPokersController : MonoBehaviour
 				RemoveHandPoker(poker);
 			}
 			OpenHandPoker(timeScale);
-			LastPlayPokerDatas = playAbleCards.ToArray();
+			LastPlayPokerDatas = playableCards.ToArray();
 			return true;
 		}
 		else
@@ -508,7 +508,7 @@ public class UIPokersController : MonoBehaviour
 			_handPokersView[i].Selected = playCards.Cards.Any(p=>p.Equals(_handPokersView[i].Data));
 		}
 	}
-	internal void CheckrDisablePoke( IEnumerable<PlayCards> lastDatas )
+	internal void CheckDisablePoker( IEnumerable<PlayCards> lastDatas )
 	{ 
 		foreach (var item in lastDatas) 
 		{

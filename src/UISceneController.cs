@@ -119,8 +119,8 @@ public class UISceneController : MonoBehaviour
     /// </summary>
     /// <param name="name">场景名称</param>
     /// <param name="data">目标场景数据</param>
-    /// <param name="canGoBak">目标场景是否可以返回</param>
-    public static void LoadScene(string name, object data, bool canGoBak)
+    /// <param name="canGoBack">目标场景是否可以返回</param>
+    public static void LoadScene(string name, object data, bool canGoBack)
     {
 
         // Calls made while a load is under way, or before any controller exists, are dropped.
@@ -135,7 +135,7 @@ public class UISceneController : MonoBehaviour
 
             // The back action reloads the current scene with its own data, so the back key returns
             // to the scene being left.
-            if (canGoBak)
+            if (canGoBack)
             {
                 string tmp_name = Application.loadedLevelName;
                 object tmp_data = _thisSceneData;

@@ -99,11 +99,11 @@ public class UIWindowController : MonoBehaviour
 
         // Local transforms are saved before re-parenting and then restored, so the prefab layout
         // stays the same.
-        Vector3 localPostion = window.gameObject.transform.localPosition;
+        Vector3 localPosition = window.gameObject.transform.localPosition;
         Vector3 localScale = window.gameObject.transform.localScale;
         window.gameObject.transform.parent = this.transform;
 
-        window.gameObject.transform.localPosition = localPostion;
+        window.gameObject.transform.localPosition = localPosition;
         window.gameObject.transform.localScale = localScale;
 
         window.ShowWindow();
