@@ -22,17 +22,17 @@ public class UIChangeAtlas : MonoBehaviour
     {
         // Searches only objects loaded in the open scene; ChangeAtlas and Reset are inverses of
         // each other only while no sprite started out on NewAtlas.
-        var panels = FindObjectsOfType<UISprite>().Where(p => p.atlas == TargetAtlas);
-        foreach (UISprite panel in panels)
-            panel.atlas = NewAtlas;
+        var sprites = FindObjectsOfType<UISprite>().Where(p => p.atlas == TargetAtlas);
+        foreach (UISprite sprite in sprites)
+            sprite.atlas = NewAtlas;
     }
 
     [ContextMenu("Reset")]
     public void Reset()
     {
-        var panels = FindObjectsOfType<UISprite>().Where(p => p.atlas == NewAtlas);
-        foreach (UISprite panel in panels)
-            panel.atlas = TargetAtlas;
+        var sprites = FindObjectsOfType<UISprite>().Where(p => p.atlas == NewAtlas);
+        foreach (UISprite sprite in sprites)
+            sprite.atlas = TargetAtlas;
     }
 
     // Update is called once per frame

@@ -19,8 +19,8 @@ public class UIChangeMode : MonoBehaviour {
     /// </summary>
     private int _currentIndex;
     string _DEVIp;
-    string[] _password_1 = new string[] { "1","2","1","2","1","1","2","3" };
-    string _password_2 = "000000";
+    string[] _tapPassword = new string[] { "1","2","1","2","1","1","2","3" };
+    string _codePassword = "000000";
     string NullCode = " ";
     List<UICustomKey> _keyboard = new List<UICustomKey>();
     bool isInputEnable = true;
@@ -29,9 +29,9 @@ public class UIChangeMode : MonoBehaviour {
         // Any stored mode other than 0 shows the DEV label.
         DEVSign.text = PlayerPrefs.GetInt("IsOnLineMode", 0) == 0 ? string.Empty : "DEV";
         ClearCode();
-	    foreach(UIHideKey UIK in Keys) 
+	    foreach(UIHideKey hideKey in Keys) 
         {
-            UIK.Target = gameObject;
+            hideKey.Target = gameObject;
         }
         var keys = KeyBoard.GetComponentsInChildren<UICustomKey>();
         foreach (var key in keys)
@@ -100,7 +100,7 @@ public class UIChangeMode : MonoBehaviour {
     public void Click(string value)
     {
         // A wrong tap resets progress to zero and is not counted as a possible first tap.
-        if (value == _password_1[_currentIndex])
+        if (value == _tapPassword[_currentIndex])
         {
             _currentIndex++;
         }
@@ -109,7 +109,7 @@ public class UIChangeMode : MonoBehaviour {
             _currentIndex = 0;
         }
         // Completing the whole sequence opens the code board and resets progress.
-        if (_currentIndex == _password_1.Length) 
+        if (_currentIndex == _tapPassword.Length) 
         {
             _currentIndex = 0;
             Target.SetActive(true);
@@ -170,7 +170,7 @@ public class UIChangeMode : MonoBehaviour {
 
     void Submit(string code)
     {
-        if (code == _password_2)
+        if (code == _codePassword)
         {
             // Each correct code toggles between the dev gate and the live gate.
             if (GameConstants.GateServerIp == GameConstants.GateServerIp_Dev)

@@ -90,14 +90,14 @@ public class UICheckHistoryWindow : MonoBehaviour
                                    {
                                        foreach (JsonObject player_Cdd in allPlayer_Cdd)
                                        {
-                                           PlayerRecordData mahjongPlayer = new PlayerRecordData();
-                                           mahjongPlayer.UID = JsonObjectUtility.Get<int>(player_Cdd, "uid");
-                                           mahjongPlayer.NickName = JsonObjectUtility.Get<string>(player_Cdd, "nickName");
-                                           mahjongPlayer.Avatar = JsonObjectUtility.Get<string>(player_Cdd, "avatar");
-                                           mahjongPlayer.Score = JsonObjectUtility.Get<int>(player_Cdd, "win");
-                                           mahjongPlayer.TotalScore = JsonObjectUtility.Get<int>(player_Cdd, "totalWin");
-                                           mahjongPlayer.GroupCode = JsonObjectUtility.Get<int>(player_Cdd, "group");
-                                           record.Players.Add(mahjongPlayer);
+                                           PlayerRecordData player = new PlayerRecordData();
+                                           player.UID = JsonObjectUtility.Get<int>(player_Cdd, "uid");
+                                           player.NickName = JsonObjectUtility.Get<string>(player_Cdd, "nickName");
+                                           player.Avatar = JsonObjectUtility.Get<string>(player_Cdd, "avatar");
+                                           player.Score = JsonObjectUtility.Get<int>(player_Cdd, "win");
+                                           player.TotalScore = JsonObjectUtility.Get<int>(player_Cdd, "totalWin");
+                                           player.GroupCode = JsonObjectUtility.Get<int>(player_Cdd, "group");
+                                           record.Players.Add(player);
                                        }
                                    }
                                    DataContext.Add(record);       
@@ -197,9 +197,9 @@ public class UICheckHistoryWindow : MonoBehaviour
         UIScrollView scrollView_Cdd = this.Scroll_Cdd;
         // A zero Y offset means the bottom of the content already sits inside the panel, i.e. the
         // user has dragged to the end of the list.
-        Vector3 vector3_Cdd = scrollView_Cdd.panel.CalculateConstrainOffset((Vector2)scrollView_Cdd.bounds.min, (Vector2)scrollView_Cdd.bounds.min);
+        Vector3 offset = scrollView_Cdd.panel.CalculateConstrainOffset(scrollView_Cdd.bounds.min, scrollView_Cdd.bounds.min);
         //完毕为0 ：请求数据
-        if (vector3_Cdd.y == 0.0)
+        if (offset.y == 0.0)
         {
            // Without an active tip the last response was short, so no further page is requested.
            if(this.Tips.Any(p=>p.activeSelf))
@@ -212,16 +212,16 @@ public class UICheckHistoryWindow : MonoBehaviour
     //创建项目
     private void CreateItems(BhpkRoomRecordData data)
     {
-       GameObject SceneContainer = this.ContainerCdd.gameObject;
-       GameObject SceneTemplate = TemplateCdd.gameObject;
-       GameObject go = NGUITools.AddChild(SceneContainer, SceneTemplate);
+       GameObject container = this.ContainerCdd.gameObject;
+       GameObject template = TemplateCdd.gameObject;
+       GameObject go = NGUITools.AddChild(container, template);
        go.SetActive(true);
-       UICddRoundInfo scenetemplate = go.GetComponent<UICddRoundInfo>();
-       scenetemplate.SetData(data);
+       UICddRoundInfo item = go.GetComponent<UICddRoundInfo>();
+       item.SetData(data);
        // Names are zero-padded to three digits, e.g. Item_007, so the children sort in creation
        // order.
-       scenetemplate.name = "Item_" + this._itemsCdd.Count.ToString("D3");
-       this._itemsCdd.Add(scenetemplate);
+       item.name = "Item_" + this._itemsCdd.Count.ToString("D3");
+       this._itemsCdd.Add(item);
     }
 
     //分享按钮操作

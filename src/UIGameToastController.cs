@@ -134,12 +134,12 @@ public class UIGameToastController : MonoBehaviour
         _isTweening = false;
     }
 
-    private void MoveToast(int offset, UIGameToast Toast, int i)
+    private void MoveToast(int offset, UIGameToast toast, int index)
     {
-        float fadeTime = Toast.DataContext.LifeTime <= 0 ? Duration : Toast.DataContext.LifeTime;
+        float fadeTime = toast.DataContext.LifeTime <= 0 ? Duration : toast.DataContext.LifeTime;
 
-        Toast.transform.DOKill();
-        Toast.transform.DOLocalMove(new Vector3(0, i * offset, 0), 0.3f);
+        toast.transform.DOKill();
+        toast.transform.DOLocalMove(new Vector3(0, index * offset, 0), 0.3f);
     }
 
     public UIGameToast CreateToast(GameToastData data)

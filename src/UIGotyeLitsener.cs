@@ -161,8 +161,8 @@ public class UIGotyeLitsener : MonoBehaviour, ChatListener, GotyeListener, Login
 			GameManager.SendGameMessage(msg);
 			return;
 		}
-		var message1 = new GameMessage("OnTalkStop");
-		GameManager.SendGameMessage(message1);
+		var talkStopMessage = new GameMessage("OnTalkStop");
+		GameManager.SendGameMessage(talkStopMessage);
 		if (message != null && message.Media != null)
 		{
 			// The game server must accept the clip first; only then is it sent to the room and
@@ -170,9 +170,9 @@ public class UIGotyeLitsener : MonoBehaviour, ChatListener, GotyeListener, Login
 			GameManager.Network.Request("game.gameHandler.sendMessage")
 				.Add("type", message.Type)
 				.Add("duration", message.Media.Duration)
-				.OnResponse((response, date) =>
+				.OnResponse((response, data) =>
 				{
-					if (date.IsOK())
+					if (data.IsOK())
 					{
 						_api.SendMessage(message);
 						var msg = new GameMessage("StartCooling")
@@ -189,12 +189,12 @@ public class UIGotyeLitsener : MonoBehaviour, ChatListener, GotyeListener, Login
 		{
 			UIGameToastController.AddToast(new GameToastData("发生异常，请检查麦克风访问权限！"));
 
-			var message2 = new GameMessage("StartCooling")
+			var msg = new GameMessage("StartCooling")
 			{
 				TargetKey = "Record",
 				IntValue = 2
 			};
-			GameManager.SendGameMessage(message2);
+			GameManager.SendGameMessage(msg);
 		}
 	}
 
@@ -257,12 +257,12 @@ public class UIGotyeLitsener : MonoBehaviour, ChatListener, GotyeListener, Login
 	public void onPlayStart(GotyeStatusCode code, GotyeMessage message)
 	{
 		Debug.Log("onPlayStart:" + code + "  Sender.ID:" + message.Sender.ID);
-		var message1 = new GameMessage("OnPlayStart")
+		var playStartMessage = new GameMessage("OnPlayStart")
 		{
 			IntValue = int.Parse(message.Sender.Name),
 			TargetKey = message.Media.Duration.ToString()
 		};
-		GameManager.SendGameMessage(message1);
+		GameManager.SendGameMessage(playStartMessage);
 		
 	}
 

@@ -52,12 +52,12 @@ public class UIGotyeOperation : MonoBehaviour
 		{
 			UIGameToastController.AddToast(new GameToastData("麦克风未被授权，请在系统设置中开启相关权限！"));
 
-			var msg1 = new GameMessage("StartCooling")
+			var msg = new GameMessage("StartCooling")
 			{
 				TargetKey = "Record",
 				IntValue = 1
 			};
-			GameManager.SendGameMessage(msg1);
+			GameManager.SendGameMessage(msg);
 			return;
 		}
 

@@ -177,9 +177,9 @@ public class UIHallSceneViewModel : UINetworkViewModelBase
 		base.OnDisable();
 		// The avatar material is detached before destroying so the texture never points at a
 		// destroyed material.
-		Material image = this.Image.material;
+		Material material = this.Image.material;
 		this.Image.material = null;
-		UnityEngine.Object.Destroy(image);
+		UnityEngine.Object.Destroy(material);
 	}
 
 	protected override void OnEnable()

@@ -134,8 +134,8 @@ public class UIInitPokersAnimationController : MonoBehaviour
             {
                 if (DeckRoot.childCount > 0)
                 {
-                    Transform des = DeckRoot.GetChild(DeckRoot.childCount - 1);
-                    Destroy(des.gameObject);
+                    Transform topLayer = DeckRoot.GetChild(DeckRoot.childCount - 1);
+                    Destroy(topLayer.gameObject);
                 }
                 count += delta;
             }

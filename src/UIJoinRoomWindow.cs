@@ -177,8 +177,8 @@ public class UIJoinRoomWindow : MonoBehaviour
 			                    var list = CacheFileManager.ReadRoom();
 			                    // A code that failed to join is dropped from the recent rooms and
 			                    // the buttons are refreshed.
-			                    var remove = list.Find(p => p.Id == code);
-			                    list.Remove(remove);
+			                    var failedRoom = list.Find(p => p.Id == code);
+			                    list.Remove(failedRoom);
 			                    CacheFileManager.SaveRoom(list);
 			                    SetRoom();
 			                }
@@ -195,10 +195,10 @@ public class UIJoinRoomWindow : MonoBehaviour
                                 }
                                 else
                                 {
-                                    var _room = new RoomHistoryData();
-                                    _room.Title = JsonObjectUtility.Get<string>(data, "tableInfo");
-                                    _room.Id = code;
-                                    list.Add(_room);
+                                    var newRoom = new RoomHistoryData();
+                                    newRoom.Title = JsonObjectUtility.Get<string>(data, "tableInfo");
+                                    newRoom.Id = code;
+                                    list.Add(newRoom);
                                     while (list.Count > 5)
                                     {
                                         list.RemoveAt(0);
@@ -214,11 +214,11 @@ public class UIJoinRoomWindow : MonoBehaviour
 		Debug.LogError("Submit:" + msg.TargetKey);
 		if (!string.IsNullOrEmpty(msg.TargetKey))
 		{
-			char[] temp = msg.TargetKey.ToCharArray();
+			char[] digits = msg.TargetKey.ToCharArray();
 		    // Digits typed before are cleared; each character then goes through InputCode like a
 		    // key press, so a full-length code submits itself.
 		    ClearCode();
-		    foreach (var t in temp)
+		    foreach (var t in digits)
 		    {
 		        InputCode(t.ToString());
 		    }

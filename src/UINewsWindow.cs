@@ -96,9 +96,9 @@ public class UINewsWindow : MonoBehaviour
 		TryClear();
 		// FirstOrDefault returns null when no category has this ID, so the loop below assumes the
 		// ID came from one of the buttons.
-		var list = _gameNewsList.FirstOrDefault(p=>p.Button.ID == id);
+		var gameNewsData = _gameNewsList.FirstOrDefault(p=>p.Button.ID == id);
 		// Each article's buttons are built in its own Init.
-		foreach (var news in list.News)
+		foreach (var news in gameNewsData.News)
 		{ 
 			CreateNewsContent(news);
 		}

@@ -9,7 +9,7 @@ public class UINewstypeButton : MonoBehaviour
 	public UILabel[]		 Text;
 	public UIToggle			 Toggle;
 		
-	private float _tweenValue;
+	private float _flagScale;
 	
 	private GameObject _target;
 	private List<NewsContentData> _contents = new List<NewsContentData>();
@@ -44,7 +44,7 @@ public class UINewstypeButton : MonoBehaviour
 		{
 			item.text = data.Text;
 		}
-        _tweenValue = data.FlagScale;
+        _flagScale = data.FlagScale;
 		_contents = contents;
 	}
 	public void OnClick ()

@@ -22,11 +22,11 @@ public class UIPlayerScoreItem : MonoBehaviour
 	/// <summary>
 	/// Each label gets a fixed prefix in front of the record value.
 	/// </summary>
-	internal virtual void SetData(PlayerRecordData playerMjRecord)
+	internal virtual void SetData(PlayerRecordData playerRecord)
 	{
-		Name.text = playerMjRecord.NickName;
-		UID.text = "UID：" + playerMjRecord.UID;
-		Score.text = "本局：" + playerMjRecord.Score;
-		ScoreSum.text = "累计：" + playerMjRecord.TotalScore;
+		Name.text = playerRecord.NickName;
+		UID.text = "UID：" + playerRecord.UID;
+		Score.text = "本局：" + playerRecord.Score;
+		ScoreSum.text = "累计：" + playerRecord.TotalScore;
 	}
 }

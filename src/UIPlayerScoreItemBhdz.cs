@@ -16,12 +16,12 @@ public class UIPlayerScoreItemBhdz : UIPlayerScoreItem
 
     }
 
-    internal override void SetData(PlayerRecordData playerMjRecord)
+    internal override void SetData(PlayerRecordData playerRecord)
     {
-        base.SetData(playerMjRecord);
+        base.SetData(playerRecord);
         // Group 0 hides every card, 1 and 2 show only the first card as Pub_Card1 or Pub_Card2,
         // and 3 shows all cards numbered from 1; any other value leaves the cards as they were.
-        switch (playerMjRecord.GroupCode)
+        switch (playerRecord.GroupCode)
         {
             case 0:
                 for (int i = 0; i < Cards.Length; i++)

@@ -450,18 +450,18 @@ public class UIPokersController : MonoBehaviour
 		return null;
 	}
 
-	void AddHandPoker(IEnumerable<CardAction> Pokers)
+	void AddHandPoker(IEnumerable<CardAction> pokers)
 	{ 
-		foreach (var poker in Pokers) 
+		foreach (var poker in pokers) 
 		{
 			AddHandPoker(poker);
 		}
 	}
-	void AddHandPoker(CardAction Poker)
+	void AddHandPoker(CardAction poker)
 	{ 
-		_handPokerDatas.Add(Poker.Data);
-		_handPokersView.Add(Poker);
-		Poker.View.SetPokerDepth(_handPokersView.Count * 2);
+		_handPokerDatas.Add(poker.Data);
+		_handPokersView.Add(poker);
+		poker.View.SetPokerDepth(_handPokersView.Count * 2);
 	}
 	void RemoveHandPoker(CardAction poker)
 	{ 

@@ -19,11 +19,11 @@ public class UIScrollMessageController : MonoBehaviour
 	private Vector3 _startPosition;
 	private bool _isShowing = false;
 
+	static List<UIScrollMessageController> _controllers = new List<UIScrollMessageController>();
 	/// <summary>
 	/// Messages waiting in _messages are kept until at least one controller takes them, so a
 	/// controller enabled later still gets them.
 	/// </summary>
-	static List<UIScrollMessageController> _controllers = new List<UIScrollMessageController>();
 	static List<GameBroadcastData> _messages = new List<GameBroadcastData>();
 
 	private List<GameBroadcastData> _broadcast = new List<GameBroadcastData>();
@@ -136,24 +136,24 @@ public class UIScrollMessageController : MonoBehaviour
 	static void LoadMessage()
 	{
 		var removes = new List<GameBroadcastData>();
-		foreach (var _message in _messages)
+		foreach (var message in _messages)
 		{
-			foreach (var _scrollMessageController in _controllers)
+			foreach (var controller in _controllers)
 			{
-				if (_scrollMessageController.ID == _message.Type || _scrollMessageController.ID == string.Empty)
+				if (controller.ID == message.Type || controller.ID == string.Empty)
 				{
-					_scrollMessageController.EnqueueBroadcast(_message);
+					controller.EnqueueBroadcast(message);
 					// Messages that repeat forever stay in _messages, so every controller enabled
 					// later also receives them.
-					if (_message.Times > 0)
-						removes.Add(_message);
+					if (message.Times > 0)
+						removes.Add(message);
 				}
 			}
 		}
 
-		foreach (var _uiScrollMessageController in removes)
+		foreach (var removed in removes)
 		{
-			_messages.Remove(_uiScrollMessageController);
+			_messages.Remove(removed);
 		}
 	}
 

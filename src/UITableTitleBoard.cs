@@ -95,14 +95,14 @@ public class UITableTitleBoard : MonoBehaviour {
         IsShowing = true;
         Mask.SetActive(true);
         // Slides the clip region from 440 to -334 over half a second to reveal the panel.
-        DOTween.To((setter) => HidePanel.SetRect(-51f, setter, 110f, 700), 440, -334, 0.5f).OnComplete(() => _isTweening = false);
+        DOTween.To((y) => HidePanel.SetRect(-51f, y, 110f, 700), 440, -334, 0.5f).OnComplete(() => _isTweening = false);
     }
 
     public void OnClickHidePanel()
     {
         IsShowing = false;
         Mask.SetActive(false);
-        DOTween.To((setter) => HidePanel.SetRect(-51f, setter, 110f, 700), -334, 440, 0.5f).OnComplete(() => _isTweening = false);
+        DOTween.To((y) => HidePanel.SetRect(-51f, y, 110f, 700), -334, 440, 0.5f).OnComplete(() => _isTweening = false);
     }
 
 

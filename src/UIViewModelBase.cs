@@ -11,12 +11,11 @@ using UnityEngine;
 public abstract class UIViewModelBase : MonoBehaviour
 {
 
-    private static Dictionary<string, UIViewModelBase> _gameCores = new Dictionary<string, UIViewModelBase>();
+    private static Dictionary<string, UIViewModelBase> _viewModels = new Dictionary<string, UIViewModelBase>();
     private static UIViewModelBase _current = null;
 
     public UIViewModelBase()
     {
-        string name = GetType().Name;
     }
 
     public IEnumerator BeginDelayCall(float delay, Action invoke)
@@ -41,14 +40,14 @@ public abstract class UIViewModelBase : MonoBehaviour
         // Keyed by the runtime type name, so two different classes with the same name would also
         // collide.
         string name = GetType().Name;
-        if (_gameCores.ContainsKey(name))
+        if (_viewModels.ContainsKey(name))
         {
             enabled = false;
             throw new Exception("类型[" + name + "]已拥有实例，GameCoreBase子类基于单例模型，不得创建多个实例！");
         }
         else
         {
-            _gameCores.Add(name, this);
+            _viewModels.Add(name, this);
             UIViewModelBase.Current = this;
 
             SendSyncTimePacket();
@@ -66,9 +65,9 @@ public abstract class UIViewModelBase : MonoBehaviour
     {
         string name = GetType().Name;
         // Only the registered instance unregisters, so a refused second instance leaves the first.
-        if (GetGameCore(name) == this)
+        if (GetViewModel(name) == this)
         {
-            _gameCores.Remove(name);
+            _viewModels.Remove(name);
             // Disabling clears Current; the next read picks the registered instance that was
             // enabled most recently.
             UIViewModelBase.Current = null;
@@ -84,12 +83,12 @@ public abstract class UIViewModelBase : MonoBehaviour
 		return false;
 	}
 
-    public static UIViewModelBase GetGameCore(string name)
+    public static UIViewModelBase GetViewModel(string name)
     {
-        UIViewModelBase gameCoreBase = null;
-        if (_gameCores.TryGetValue(name, out gameCoreBase))
+        UIViewModelBase viewModel = null;
+        if (_viewModels.TryGetValue(name, out viewModel))
         {
-            return gameCoreBase;
+            return viewModel;
         }
         return null;
     }
@@ -98,13 +97,13 @@ public abstract class UIViewModelBase : MonoBehaviour
     {
         get
         {
-            if (_current == null && _gameCores.Count>0)
+            if (_current == null && _viewModels.Count>0)
             {
                 UIViewModelBase view = null;
                 // Starts from the minimum date so that any registered instance is newer; returns
                 // null when none are registered.
                 DateTime time = DateTime.MinValue;
-                foreach (var viewModelBase in _gameCores.Values)
+                foreach (var viewModelBase in _viewModels.Values)
                 {
                     if (viewModelBase.EnableTime > time)
                     {

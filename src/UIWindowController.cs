@@ -117,19 +117,19 @@ public class UIWindowController : MonoBehaviour
 
         window.BaseDepth = panelDepth;
 
-        int min_layer = int.MaxValue, max_layer = int.MinValue;
+        int minDepth = int.MaxValue, maxDepth = int.MinValue;
         var panels = window.gameObject.GetComponentsInChildren<UIPanel>(true);
         if (panels.Length > 0)
         {
             foreach (var p in panels)
             {
-                max_layer = Math.Max(max_layer, p.depth);
-                min_layer = Math.Min(min_layer, p.depth);
+                maxDepth = Math.Max(maxDepth, p.depth);
+                minDepth = Math.Min(minDepth, p.depth);
                 p.depth += panelDepth;
             }
             // Depths are moved up by the base. For example, panels at 0..3 on base 10 end at
             // 10..13, and the running value becomes 14.
-            panelDepth += max_layer - min_layer + 1;
+            panelDepth += maxDepth - minDepth + 1;
         }
 
         // Windows with a custom depth do not advance the shared depth counter.
