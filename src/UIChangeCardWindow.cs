@@ -85,7 +85,7 @@ public class UIChangeCardWindow : MonoBehaviour
 		if ((CurrentValue + 1) * DataContext.Cost <= GameManager.MyProfile.Money)
 		{
 			CurrentValue += 1;
-			MasterAudio.PlaySound("Audio_Button_Click");
+			MasterAudio.PlaySound(GameConstants.ButtonClickSoundName);
 		}
 	}
 

@@ -35,7 +35,7 @@ public class UIHallSceneViewModel : UINetworkViewModelBase
 	void Start()
 	{
 		SetCreateRoomButtonView();
-		Ver.text = "v1.1.1";
+		Ver.text = GameConstants.GameVersionText;
 		OnSetPlayerInfo();
 
 		Notice.text = NoticeContent;

@@ -34,7 +34,7 @@ public class UIMessageBox : MonoBehaviour , IWindowBehaviour
             Content.fontSize = (int)_currentData.FontSize;
             // A value of 0 keeps the prefab's pivot. Other values are mapped by enum name, so
             // Povit's names must match UIWidget.Pivot's or Enum.Parse throws.
-            if (_currentData.Povit != 0)
+            if (_currentData.Povit != PovitType.None)
             {
                 Content.pivot = (UIWidget.Pivot)System.Enum.Parse(typeof(UIWidget.Pivot), _currentData.Povit.ToString());
             }
