@@ -128,7 +128,7 @@ public class UIGameToastController : MonoBehaviour
                 {
                     yield return 1;
                 }
-                var toast = CreateToast(data);
+                CreateToast(data);
             }
         }
         _isTweening = false;

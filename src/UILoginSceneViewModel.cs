@@ -93,7 +93,7 @@ public class UILoginSceneViewModel : UINetworkViewModelBase
         // every enable pairs with one unregister.
         GameManager.RegisterGameMessage(this, "OnConnected", OnConnectedMessage);
         GameManager.RegisterGameMessage(this, "SetPlayerLoginInfo", OnSetPlayerLoginInfo);
-        PlatformManager.Current.SetGameState((int)GameState.Launching);
+        PlatformManager.Current.SetGameState(GameState.Launching);
     }
 
     void OnSetPlayerLoginInfo(GameMessage obj)
@@ -270,7 +270,7 @@ public class UILoginSceneViewModel : UINetworkViewModelBase
         {
             var api = gotye.GotyeAPI.GetInstance();
             api.Init(gotyeId, "com.galtabex.mj");
-            var status = api.Login(GameManager.MyProfile.UID.ToString(), string.Empty);
+            api.Login(GameManager.MyProfile.UID.ToString(), string.Empty);
         }
 
         #endregion

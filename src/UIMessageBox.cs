@@ -32,7 +32,7 @@ public class UIMessageBox : MonoBehaviour , IWindowBehaviour
             Title.text = _currentData.Title;
             Content.text = _currentData.Message;
             Content.fontSize = (int)_currentData.FontSize;
-            // A value of 0 keeps the prefab's pivot. Other values are mapped by enum name, so
+            // None keeps the prefab's pivot. Other values are mapped by enum name, so
             // Povit's names must match UIWidget.Pivot's or Enum.Parse throws.
             if (_currentData.Povit != PovitType.None)
             {

@@ -53,7 +53,7 @@ public class UINewsWindow : MonoBehaviour
 	
 	private void ToLoadData()
 	{
-		GameManager.Network.Request("connector.gameHandler.getGameNews").OnResponse(OnGameNewsResponse); ;
+		GameManager.Network.Request("connector.gameHandler.getGameNews").OnResponse(OnGameNewsResponse);
 	}
 	private void CreateButtons()
 	{ 
