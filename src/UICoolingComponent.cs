@@ -1,6 +1,5 @@
 using UnityEngine;
 using DG.Tweening;
-using Net.Helpers;
 using System.Collections.Generic;
 
 /// <summary>

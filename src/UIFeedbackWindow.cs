@@ -1,4 +1,3 @@
-using Net.Helpers;
 using UnityEngine;
 
 public class UIFeedbackWindow : MonoBehaviour

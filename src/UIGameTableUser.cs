@@ -2,7 +2,6 @@ using System.Collections;
 using UnityEngine;
 using System;
 using DG.Tweening;
-using Net.Helpers;
 
 /// <summary>
 /// One seat at the table, drawn from BaseInfo (who sits here) and GameInfo (their state in this

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using DarkTonic.MasterAudio;
 using DG.Tweening;
-using Gamnet;
 using UnityEngine;
 
 public class UILoginSceneViewModel : UINetworkViewModelBase

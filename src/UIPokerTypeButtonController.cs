@@ -1,4 +1,3 @@
-using Protocol.Data;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
