@@ -58,7 +58,7 @@ class GameBhdzTable : GameTableBase
         var chatRoom = data.GetArray("values");
         if (chatRoom != null)
         {
-            var chat = GotyeAPI.GetInstance();
+            GotyeAPI.GetInstance();
             // Takes the chat room id from the first element of "values".
             int chatId = (int)chatRoom[0];
             Debug.Log("id:" + chatId);

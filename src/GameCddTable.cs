@@ -183,7 +183,7 @@ class GameCddTable : GameTableBase
         var values = data.GetArray("values");
         if (values != null)
         {
-            gotye.GotyeAPI api = gotye.GotyeAPI.GetInstance();
+            gotye.GotyeAPI.GetInstance();
 
             int chatRoomId = (int)values[0];
 

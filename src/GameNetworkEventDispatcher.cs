@@ -36,7 +36,6 @@ internal class GameNetworkEventDispatcher
 
 	private void GameTable_OnUpdatePlayers(JsonObject data)
 	{
-		string id = JsonObjectUtility.Get<string>(data, "id");
 		JsonArray player_datas = JsonObjectUtility.GetArray(data, "players");
 		if (player_datas != null)
 		{
