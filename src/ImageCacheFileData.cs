@@ -1,5 +1,4 @@
 using System;
-using UnityEngine;
 
 /// <summary>
 /// Stores only the image URL. On read it makes sure the image file is on disk before handing back
